@@ -1,0 +1,10 @@
+namespace WelriZo.Core.Data
+{
+    public enum FavoriteStatus
+    {
+        None,
+        NotLoggedIn,
+        FavAdded,
+        FavRemoved
+    }
+}

@@ -1,0 +1,9 @@
+namespace WelriZo.Core.Data
+{
+	public enum Sort
+	{
+		Alphabetical,
+		Quality,
+		Rating
+	}
+}

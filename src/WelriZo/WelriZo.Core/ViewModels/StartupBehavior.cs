@@ -1,0 +1,9 @@
+namespace WelriZo.Core.ViewModels
+{
+	public enum StartupBehavior
+	{
+		Introduction,
+		Login,
+		ValidateSession
+	}
+}
