@@ -110,7 +110,7 @@ namespace WelriZo.iOS
 			_keyboardFooter = new UIView { BackgroundColor = UIColor.Clear };
 
 			var nav = NavigationController as MainNavController;
-			nav.AddTutorial(_popUp);
+			nav.AddTutorial(_popUp, null);
 		}
 		public override async void ViewWillAppear(bool animated)
 		{

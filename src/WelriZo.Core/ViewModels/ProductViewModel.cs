@@ -74,7 +74,7 @@ namespace WelriZo.Core.ViewModels
 
 		public async Task LoadProduct (int productId)
 		{
-			Product = await _service.GetProductById (productId);
+			Product = await _service.GetProduct (productId);
 
 			Brand = new Brand {
 				Id = Product.BrandId,
@@ -82,7 +82,7 @@ namespace WelriZo.Core.ViewModels
 			};
 
 			Name = Product.Name;
-			QualityCategoryId = Product.Categories.First ().Id;
+			QualityCategoryId = Product.CategoryId;
 			FromHomeScreen = true;
 
 			await LoadQualityText ();
@@ -96,27 +96,20 @@ namespace WelriZo.Core.ViewModels
 		public async Task AddProduct ()
 		{
 			IsBusy = true;
-			if (Photo != null) {
-				var imageUrl = await _service.UploadPhoto (Photo);
-
-				Product = await _service.AddProduct (Name, Brand.Id, imageUrl, _loginViewModel.AccessToken);
-			} else {
-				Product = await _service.AddProduct (Name, Brand.Id, "", _loginViewModel.AccessToken);
-			}
-			await _service.RateProduct (Product.Id, Rating.Best, _loginViewModel.AccessToken);
+			await _service.AddProduct (Name, Brand.Id, Photo);
 			IsBusy = false;
 		}
 
 		public async Task LoadQualityText ()
 		{
-			Qualities = await _service.GetQualityText (Product.Id);
+			Qualities = await _service.GetQualityText ();
 
 			UpdateQualityText ();
 		}
 
 		public async Task LoadAllQualityText ()
 		{
-			Qualities = await _service.GetQualityText (0);
+			Qualities = await _service.GetQualityText ();
 
 			UpdateQualityText ();
 		}

@@ -42,25 +42,14 @@ namespace WelriZo.Core.ViewModels
 		{
 			IsBusy = true;
 
-			await _service.RateProduct(Product.Id, (Rating)Rating, _loginViewModel.AccessToken);
-
-			await _service.AddReview(Review, Product.Id, _loginViewModel.AccessToken);
+			await _service.RateProduct(Product.Id, Rating.Value, Review);
 
 			var review = new Review {
-				Brand = new Brand {
-					Id = Product.BrandId,
-					Name = Product.BrandName,
-				},
-				ReviewText = Review,
-				Date = DateTimeOffset.Now,
-				Product = new Product {
-					Id = Product.Id,
-					BrandId = Product.BrandId,
-					BrandName = Product.BrandName,
-					Name = Product.Name,
-					TotalReviews = Product.TotalReviews + 1
-				},
-				Rating = (Rating)Rating,
+				ProductId = Product.Id,
+				Text = Review,
+				Date = DateTime.Now,
+				Rating = Rating.Value,
+				UserId = _loginViewModel.User.Id,
 				User = _loginViewModel.User
 			};
 

@@ -67,8 +67,8 @@ namespace WelriZo.Core.ViewModels
 					             sort: Sort,
 					             searchText: SearchText,
 					             availability: Availability,
-					             category: Category,
-					             cancellationToken: token).ConfigureAwait (false);
+					             category: Category == null ? (int?)null : Category.Id,
+					             token: token).ConfigureAwait (false);
 
 				if (token.IsCancellationRequested)
 					return;
@@ -91,7 +91,7 @@ namespace WelriZo.Core.ViewModels
 					                      sort: Sort,
 					                      searchText: SearchText,
 					                      availability: Availability,
-					                      category: Category
+					                      category: Category == null ? (int?)null : Category.Id
 				                      ).ConfigureAwait (false);
 				
 				var brands = new List<Brand> (Results.Brands);
@@ -111,7 +111,7 @@ namespace WelriZo.Core.ViewModels
 				if (result.Users != null)
 					users.AddRange (result.Users);
 
-				var finalResult = new SearchResult (brands.ToArray (), categories.ToArray (), products.ToArray (), users.ToArray ());
+				var finalResult = new SearchResult { Brands = brands.ToArray (), Categories = categories.ToArray (), Products = products.ToArray (), Users = users.ToArray () };
 
 				finalResult.Pages = result.Pages;
 

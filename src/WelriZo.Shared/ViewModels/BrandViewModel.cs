@@ -32,12 +32,12 @@ namespace WelriZo.Core.ViewModels
 
         public async Task LoadBrands()
         {
-            Brands = await _service.GetAllBrands();
+            Brands = await _service.GetBrands();
         }
 
         public async Task LoadProducts()
         {
-            Products = await _service.GetBrandProducts(Brand.BrandId);
+            Products = await _service.GetProductsForBrand(Brand.Id);
         }
 
         public async Task<Brand> Add()
@@ -45,7 +45,7 @@ namespace WelriZo.Core.ViewModels
             IsBusy = true;
             try
             {
-                var result = await _service.AddBrand(BrandName, Phone, Website, StoreWebsite, Availability, Photo);
+                var result = await _service.AddBrand(new Brand { Name = BrandName, Phone = Phone, Website = Website, StoreWebsite = StoreWebsite, Availability = Availability, Photo = Photo });
                 return result;
             }
             catch (Exception x)

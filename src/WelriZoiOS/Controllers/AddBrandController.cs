@@ -156,10 +156,15 @@ namespace WelriZo.iOS
 		{
 			try
 			{
-				var brand = await _brandViewModel.Save();
-				_productViewModel.OnPhoto += ProductViewModel_OnPhoto;
-				_productViewModel.BrandId = brand.Id;
-				PresentViewController(new AddProductController(_productViewModel), true, null);
+				if (!_brandViewModel.IsValid) {
+					new UIAlertView("Missing Info", _brandViewModel.Error, null, "Ok").Show();
+					return;
+				}
+				var brand = await _brandViewModel.Add();
+				if (brand == null)
+					return;
+				_productViewModel.Brand = brand;
+				PerformSegue("SuggestProductScreen", this);
 			}
 			catch(Exception ex)
 			{

@@ -134,7 +134,7 @@ namespace WelriZo.Core.ViewModels
 
 		public async Task CreateUser()
 		{
-			var user = await _service.CreateUser(Email, Name, Password, City, State);
+			var user = await _service.CreateUser(new User { Email = Email, Name = Name, Password = Password, Confirm = Confirm, City = City, State = State, ProfilePhoto = ProfilePhoto, CoverPhoto = CoverPhoto });
 			User = user;
 		}
 
@@ -150,28 +150,29 @@ namespace WelriZo.Core.ViewModels
 			if (!String.IsNullOrEmpty(Password))
 			{
 				user.Password = Password;
+				user.Confirm = Confirm;
 			}
-			var newUser = await _service.UpdateUser(User, ProfilePhoto, CoverPhoto);
+			var newUser = await _service.UpdateUser(User);
 			User = newUser;
 		}
 
 		public async Task GetActivity()
 		{
-			Activity = await _service.GetActivity(User, CanEdit);
+			Activity = await _service.GetUserActivity(User.Id);
 		}
 
 		public async Task UpdatePrivacy(bool @private)
 		{
 			var user = User;
-			user.PrivateAccount = @private;
-			await _service.ModifiyUser(User);
+			user.Private = @private;
+			await _service.UpdatePrivacy(User.Id, @private);
 			await GetActivity();
 		}
 
 		public async Task UpdateBio(string bio)
 		{
-			User.MiniBio = bio;
-			await _service.ModifiyUser(User);
+			User.Bio = bio;
+			await _service.UpdateBio(User.Id, bio);
 		}
 
 		protected override void Validate()

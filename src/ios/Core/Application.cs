@@ -37,6 +37,7 @@ namespace WelriZo.iOS
 			ServiceContainer.Register<ImageCache> ();
 			ServiceContainer.Register<PurchaseService> ();
 			ServiceContainer.Register<iTunesServer> ();
+			ServiceContainer.Register<IToastService> (new ToastService ());
 
 			Console.WriteLine ("chhhhhhhhh2");
 

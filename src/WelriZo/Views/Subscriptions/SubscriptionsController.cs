@@ -2,14 +2,11 @@ using System;
 using System.Threading.Tasks;
 using MonoTouch.Foundation;
 using WelriZo.Core;
-using WelriZo.Core.Api;
-using WelriZo.Core.ApiRequests;
 using WelriZo.Core.Data;
 using WelriZo.Core.ViewModels;
 using MonoTouch.UIKit;
 using System.Drawing;
 using MonoTouch.MessageUI;
-using WelriZo.Core.ApiResponses;
 
 namespace WelriZo.iOS
 {
@@ -94,7 +91,7 @@ namespace WelriZo.iOS
                 {
                     try
                     {
-                        await _loginViewModel.AddSubscription(purchaseId == SixMonthId ? InAppPurchase.SixMonth : InAppPurchase.OneYear);
+                        await _loginViewModel.AddSubscription(purchaseId == SixMonthId ? InAppPurchase.SixMonths : InAppPurchase.OneYear);
                         break;
                     }
                     catch (Exception ex) //If we fail to validate, we should prompt them to retry. Apple already charged them or got them to agree to something.

@@ -419,7 +419,7 @@ namespace WelriZo.iOS
 				_popUp2.Hidden = true;
 			}
 
-			if (_loginViewModel.StartupBehavior == StartupBehavior.ShowNotLoggedInUI && !_overviewShown) {                
+			if (_loginViewModel.StartupBehavior == StartupBehavior.Introduction && !_overviewShown) {                
 				_overviewShown = true;
 				ShowOverview();
 			} else if (!_checkedForUpdate) {

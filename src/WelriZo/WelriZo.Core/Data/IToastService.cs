@@ -1,0 +1,7 @@
+namespace WelriZo.Core.Data
+{
+	public interface IToastService
+	{
+		void ShowToast (string message);
+	}
+}
