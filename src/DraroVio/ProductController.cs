@@ -317,7 +317,7 @@ namespace WelriZo.iOS
 				case 0:
 				{
 					var cell = tableView.DequeueReusableCell(BrandCellName) as BrandCell;
-					cell.Update(_productViewModel.Product.Brand);
+					cell.Update(_productViewModel.Product.Brand, true);
 					return cell;
 				}
 				case 1:
