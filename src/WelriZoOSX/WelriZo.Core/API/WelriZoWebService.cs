@@ -257,7 +257,7 @@ namespace WelriZo.Core.API
             StringBuilder uri = new StringBuilder("search?");
 
             uri.Append("q[name_cont]=");
-            uri.Append(searchText);
+            uri.Append(Uri.EscapeDataString(searchText ?? string.Empty));
 
             if (filter != Filter.All)
             {

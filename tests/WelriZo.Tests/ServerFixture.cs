@@ -1,0 +1,79 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using WelriZo.Core;
+using WelriZo.Core.API;
+using WelriZo.Core.Data;
+using WelriZo.Core.ViewModels;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace WelriZo.Tests
+{
+	// Starts the backend stand-in (stubs/WelriZoServer) once, in-process on a free loopback port, and gives each
+	// test fresh services in ServiceContainer: a WelriZoWebService pointed at it, in-memory settings, test doubles.
+	public abstract class ServerTest
+	{
+		static WebApplication _server;
+		protected static string Domain;
+
+		protected readonly WelriZoWebService Service;
+		protected readonly MemorySettings Settings = new MemorySettings();
+		protected readonly TestFacebook Facebook = new TestFacebook();
+		protected readonly Toasts Toasts = new Toasts();
+		protected readonly LoginViewModel Login;
+
+		protected ServerTest()
+		{
+			if (_server == null) {
+				_server = WelriZoServer.Program.Start(0);
+				Domain = _server.Urls.First().TrimEnd('/');
+			}
+			Service = new WelriZoWebService { Domain = Domain };
+			ServiceContainer.Register<IWebService>(Service);
+			ServiceContainer.Register<ISettings>(Settings);
+			ServiceContainer.Register<IFacebookService>(Facebook);
+			ServiceContainer.Register<IToastService>(Toasts);
+			Login = new LoginViewModel();
+			ServiceContainer.Register(Login);
+		}
+
+		protected async Task<User> SignIn(string email, string password)
+		{
+			Login.Email = email;
+			Login.Password = password;
+			await Login.Login();
+			return Login.User;
+		}
+
+		protected static byte[] Photo(byte seed) => new byte[] { 0xFF, 0xD8, 0xFF, 0xE0, seed, 1, 2, 3 };
+	}
+
+	public class MemorySettings : ISettings
+	{
+		public int TimesOpened { get; set; }
+		public User User { get; set; }
+		public bool Tutorial1 { get; set; }
+		public bool Tutorial2 { get; set; }
+		public bool Tutorial3 { get; set; }
+		public bool Tutorial4 { get; set; }
+		public int Saves;
+		public void Save() { Saves++; }
+	}
+
+	public class TestFacebook : IFacebookService
+	{
+		public User Profile;
+		public Task<User> Login() => Profile == null ? Task.FromException<User>(new Exception("Facebook login failed.")) : Task.FromResult(Profile);
+		public void Logout() { }
+		public void Share(string name, string url, string photoUrl, string description) { }
+	}
+
+	public class Toasts : IToastService
+	{
+		public readonly List<string> Shown = new List<string>();
+		public void ShowToast(string message) { Shown.Add(message); }
+	}
+}
