@@ -5,7 +5,6 @@ using MonoTouch.Foundation;
 using MonoTouch.UIKit;
 using WelriZo.Core;
 using WelriZo.Core.Data;
-using WelriZo.Core.Services;
 using WelriZo.Core.ViewModels;
 using Xamarin.Media;
 

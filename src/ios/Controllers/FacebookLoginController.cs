@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using MonoTouch.Foundation;
 using MonoTouch.UIKit;
-using Xamarin.Mobile;
 using MonoTouch.Dialog;
 using Newtonsoft.Json;
 using WelriZo.Core;

@@ -6,7 +6,6 @@ using WelriZo.Core.ViewModels;
 using WelriZo.Core;
 using MonoTouch;
 using WelriZo.Core.Data;
-using WelriZo.Core.Services;
 using System.Drawing;
 
 namespace WelriZo.iOS

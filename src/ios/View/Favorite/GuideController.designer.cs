@@ -4,7 +4,6 @@ using WelriZo.Core.ViewModels;
 using WelriZo.Core;
 using MonoTouch;
 using WelriZo.Core.Data;
-using WelriZo.Core.Services;
 
 namespace WelriZo.iOS
 {

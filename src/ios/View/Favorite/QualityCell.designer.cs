@@ -2,7 +2,6 @@ using MonoTouch.Foundation;
 using MonoTouch.UIKit;
 using WelriZo.Core;
 using MonoTouch;
-using WelriZo.Core.Services;
 using WelriZo.Core.ViewModels;
 using WelriZo.Core.Data;
 

@@ -5,9 +5,6 @@ using MonoTouch.Foundation;
 using MonoTouch.UIKit;
 
 using WelriZo.Core;
-using WelriZo.Core.Services;
-using WelriZo.Core.Triggers;
-using WelriZo.Core.IO;
 using WelriZo.Core.ViewModels;
 using MonoTouch;
 

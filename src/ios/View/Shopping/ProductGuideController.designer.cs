@@ -1,13 +1,9 @@
 using System.Xml.Serialization;
 using MonoTouch.Foundation;
 using MonoTouch.UIKit;
-using WelriZo.Core.Services;
 using WelriZo.Core.Data;
-using Xamarin.Mobile.Media;
 using WelriZo.Core;
 using WelriZo.Core.ViewModels;
-using WelriZo.Core.Triggers;
-using WelriZo.Core.IO;
 using MonoTouch;
 
 namespace WelriZo.iOS

@@ -7,6 +7,7 @@ using MonoTouch.UIKit;
 using System.CodeDom.Compiler;
 using MonoTouch;
 using System.Drawing;
+using System.Threading.Tasks;
 
 namespace WelriZo.iOS
 {
@@ -128,6 +129,21 @@ namespace WelriZo.iOS
             if (isFirstTime && _tableView != null) {
                 // first time, show rating/textbox
                 _tableView.ReloadRows(new NSIndexPath[] { _indexPath }, UITableViewRowAnimation.Fade);
+            }
+        }
+
+        async Task RateProduct()
+        {
+            SetLoading (true);
+            try {
+                await _rateViewModel.Rate ();
+                _textView.ResignFirstResponder ();
+                _tableView.ReloadData ();
+            } catch (Exception ex) {
+                Logger.Log ("Error with Rate", ex);
+                new UIAlertView ("Oops!", ex.Message, null, "Ok").Show ();
+            } finally {
+                SetLoading (false);
             }
         }
     }
