@@ -310,6 +310,13 @@ namespace MonoTouch.Foundation
 			return AddObserver(aName, notify, null);
 		}
 
+		/// <summary>Forgets every observer (the simulator's relaunch).</summary>
+		internal void RemoveAllObservers()
+		{
+			lock (_observers)
+				_observers.Clear();
+		}
+
 		public void RemoveObserver(NSObject observer)
 		{
 			lock (_observers)

@@ -17,7 +17,10 @@ namespace ModernHttpClient
 			Interlocked.Increment(ref _inFlight);
 			try
 			{
-				return await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
+				var response = await base.SendAsync(request, cancellationToken).ConfigureAwait(false);
+				if (response.Content != null) // the body too, so that "in flight" lasts until the answer is all here
+					await response.Content.LoadIntoBufferAsync().ConfigureAwait(false);
+				return response;
 			}
 			finally
 			{

@@ -14,7 +14,7 @@ namespace MonoTouch.UIKit
 		public UIResponder(IntPtr handle) : base(handle) { }
 
 		/// <summary>The first responder of the app (a text field or text view being edited), or null.</summary>
-		internal static UIResponder Current { get; private set; }
+		internal static UIResponder Current { get; set; }
 
 		public bool IsFirstResponder { get { return Current == this; } }
 
@@ -62,7 +62,7 @@ namespace MonoTouch.UIKit
 		static readonly RectangleF Shown = new RectangleF(0, 568 - 216, 320, 216);
 		static readonly RectangleF Hidden = new RectangleF(0, 568, 320, 216);
 
-		internal static bool Visible { get; private set; }
+		internal static bool Visible { get; set; }
 
 		internal static void Show()
 		{

@@ -69,14 +69,25 @@ namespace WelriZoServer
 		public User UserByEmail(string email) => Users.FirstOrDefault(u => string.Equals(u.Email, email?.Trim(), StringComparison.OrdinalIgnoreCase));
 		public Brand BrandById(int id) => Brands.FirstOrDefault(b => b.Id == id);
 		public Product ProductById(int id) => Products.FirstOrDefault(p => p.Id == id);
-		public User UserBySession(string token) => token != null && Sessions.TryGetValue(token, out var id) ? UserById(id) : null;
+		// A token names its user and is signed, so it stays good after a restart of the server (./run.sh starts a new one each time).
+		public User UserBySession(string token)
+		{
+			if (token == null) return null;
+			if (Sessions.TryGetValue(token, out var id)) return UserById(id);
+			var parts = token.Split('-');
+			return parts.Length == 3 && int.TryParse(parts[0], out id) && parts[2] == Sign(parts[0] + "-" + parts[1]) ? UserById(id) : null;
+		}
 
 		public string NewSession(User user)
 		{
-			var token = Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(20)).ToLowerInvariant();
+			var head = user.Id + "-" + Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(10)).ToLowerInvariant();
+			var token = head + "-" + Sign(head);
 			Sessions[token] = user.Id;
 			return token;
 		}
+
+		static string Sign(string text) => Convert.ToHexString(System.Security.Cryptography.HMACSHA256.HashData(
+			System.Text.Encoding.UTF8.GetBytes("WelriZoServer stand-in sessions"), System.Text.Encoding.UTF8.GetBytes(text))).ToLowerInvariant().Substring(0, 24);
 
 		// stores an uploaded photo as a file and answers its path relative to the server (ImageCache prefixes Domain)
 		public string SaveImage(string folder, byte[] data)
@@ -107,7 +118,7 @@ namespace WelriZoServer
 				category_title = Categories.FirstOrDefault(c => c.Id == p.CategoryId)?.Title,
 				quality = p.Quality, rating = Math.Round(p.Rating, 2), image = p.Image,
 				available = b != null && b.Available, approved = p.Approved, created_at = p.CreatedAt,
-				brand = full ? BrandJson(b) : null,
+				brand = BrandJson(b), // lists too: product cells show the brand's availability
 				user = full && u != null ? UserJson(u, false) : null,
 				comments = full ? Reviews.Where(r => r.ProductId == p.Id).OrderByDescending(r => r.CreatedAt).ThenByDescending(r => r.Id)
 					.Select(r => new { id = r.Id, user_id = r.UserId, rating = r.Rating, comment = r.Comment, created_at = r.CreatedAt,
