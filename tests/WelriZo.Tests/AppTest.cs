@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+using MonoTouch.UIKit;
+using WelriZo.Core.Data;
+using WelriZo.iOS;
+
+namespace WelriZo.Tests
+{
+	// The whole app in the simulator, in-process: its HTTP goes to the test server, its settings to a fresh folder.
+	public abstract class AppTest : ServerTest, IDisposable
+	{
+		readonly string _data = Path.Combine(Path.GetTempPath(), "welrizo-" + Guid.NewGuid().ToString("N"));
+		readonly IWebProxy _proxy = HttpClient.DefaultProxy;
+
+		protected AppTest()
+		{
+			Simulator.Stop();
+			Environment.SetEnvironmentVariable("WELRIZO_DATA", _data);
+			HttpClient.DefaultProxy = new WebProxy(Domain);
+		}
+
+		// Before the start: a user signed in earlier (as the app stores one), given a subscription through the
+		// server's own endpoint, never through the app; and the App Overview already seen.
+		protected async Task<User> StoredUser(string email, string password, bool subscribed = true)
+		{
+			var user = await Service.Login(email, password);
+			Service.Session = user.Session;
+			if (subscribed)
+				user.Subscription = await Service.AddSubscription(user.Id, InAppPurchase.OneYear);
+			var settings = new AppleSettings { User = user, TimesOpened = 1 };
+			settings.Save();
+			return user;
+		}
+
+		// Starts the app and waits out the splash screen: the screen after it.
+		protected string Start()
+		{
+			Simulator.Start();
+			return Run("wait 2500");
+		}
+
+		protected string Run(string command)
+		{
+			return Simulator.Run(command);
+		}
+
+		public void Dispose()
+		{
+			Simulator.Stop();
+			HttpClient.DefaultProxy = _proxy;
+			Environment.SetEnvironmentVariable("WELRIZO_DATA", null);
+			if (Directory.Exists(_data))
+				Directory.Delete(_data, true);
+		}
+	}
+}
