@@ -555,7 +555,8 @@ namespace MonoTouch.UIKit
 					case UITextView textView:
 						return "text view " + Quote(textView.Text);
 					case UISearchBar bar:
-						return "search bar " + Quote(bar.Text) + (string.IsNullOrEmpty(bar.Text) && bar.Placeholder != null ? " placeholder " + Quote(bar.Placeholder) : "");
+						return "search bar " + Quote(bar.Text) + (string.IsNullOrEmpty(bar.Text) && bar.Placeholder != null ? " placeholder " + Quote(bar.Placeholder) : "")
+							+ (bar.DisplayController?.Active == true ? ", /1: button " + Quote(bar.Subviews.OfType<UIButton>().First().CurrentTitle) : "");
 					case UISegmentedControl segments:
 						return "segments " + string.Join(" | ", Enumerable.Range(0, segments.NumberOfSegments)
 							.Select(i => i == segments.SelectedSegment ? "[" + segments.TitleAt(i) + "]" : segments.TitleAt(i)));

@@ -353,9 +353,18 @@ namespace MonoTouch.UIKit
 	/// <summary>A search bar holds its text field (as in iOS); its UISearchDisplayController, if any, is told of typing.</summary>
 	public class UISearchBar : UIView
 	{
-		public UISearchBar() { AddSubview(new UITextField()); }
-		public UISearchBar(RectangleF frame) : base(frame) { AddSubview(new UITextField()); }
-		public UISearchBar(IntPtr handle) : base(handle) { AddSubview(new UITextField()); }
+		public UISearchBar() { AddSubview(new UITextField()); AddSubview(CancelButton()); }
+		public UISearchBar(RectangleF frame) : base(frame) { AddSubview(new UITextField()); AddSubview(CancelButton()); }
+		public UISearchBar(IntPtr handle) : base(handle) { AddSubview(new UITextField()); AddSubview(CancelButton()); }
+
+		/// <summary>The bar's Cancel button, a UIButton subview as in iOS (PATH/1): a tap cancels the search.</summary>
+		UIButton CancelButton()
+		{
+			var button = new UIButton();
+			button.SetTitle("Cancel", UIControlState.Normal);
+			button.TouchUpInside += (sender, e) => SimulateCancel();
+			return button;
+		}
 
 		public string Text { get; set; }
 		public string Placeholder { get; set; }
@@ -372,6 +381,7 @@ namespace MonoTouch.UIKit
 		{
 			var handler = CancelButtonClicked;
 			if (handler != null) handler(this, EventArgs.Empty);
+			else if (DisplayController != null) DisplayController.Active = false;
 		}
 	}
 }

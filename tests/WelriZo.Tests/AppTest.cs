@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Reflection;
 using System.Threading.Tasks;
 using MonoTouch.UIKit;
 using WelriZo.Core.Data;
@@ -38,6 +39,9 @@ namespace WelriZo.Tests
 		// Starts the app and waits out the splash screen: the screen after it.
 		protected string Start()
 		{
+			// Each start is a new launch of the app, whose statics start over as in a new process.
+			foreach (var flag in new[] { "_overviewShown", "_checkedForUpdate" })
+				typeof(HomeController).GetField(flag, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			Simulator.Start();
 			return Run("wait 2500");
 		}
