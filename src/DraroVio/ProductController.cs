@@ -573,6 +573,7 @@ namespace WelriZo.iOS
 		public void UpdateProduct()
 		{
 			_rateViewModel.Product = _productViewModel.Product;
+			_productViewModel.QualityCategoryId = _productViewModel.Product.CategoryId;
 			_ratingView.Rating = _productViewModel.Product.Rating;
 
 			_productLabel.Text = _productViewModel.Product.Name;

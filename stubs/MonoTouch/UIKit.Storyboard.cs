@@ -148,6 +148,8 @@ namespace MonoTouch.UIKit
 				case UITableView table:
 					foreach (var prototype in e.Elements("prototypes").Elements("tableViewCell"))
 						table.Prototypes[A(prototype, "reuseIdentifier")] = () => MakeCell(prototype, controller);
+					foreach (var header in e.Elements("view").Where(v => A(v, "key") == "tableHeaderView"))
+						table.TableHeaderView = Build(header, objects, controller, made, cell, textLabel);
 					break;
 			}
 			view.Hidden = A(e, "hidden") == "YES";

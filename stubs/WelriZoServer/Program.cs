@@ -243,7 +243,7 @@ namespace WelriZoServer
 			});
 
 			api.MapGet("products/{id:int}", (int id) => {
-				lock (s) return s.ProductById(id) is Product p ? Ok(new { success = true, product = s.ProductJson(p, true) }) : Fail("Product not found.", 404);
+				lock (s) return s.ProductById(id) is Product p ? Ok(new { success = true, product = s.ProductJson(p) }) : Fail("Product not found.", 404);
 			});
 
 			api.MapPost("products", async (HttpContext c) => {

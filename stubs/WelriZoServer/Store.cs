@@ -108,7 +108,7 @@ namespace WelriZoServer
 			store_or_farmers_market = b.StoreOrFarmersMarket, order_by_online = b.OrderByOnline, order_by_phone = b.OrderByPhone,
 			third_party_available = b.ThirdPartyAvailable, created_at = b.CreatedAt };
 
-		public object ProductJson(Product p, bool full = false)
+		public object ProductJson(Product p)
 		{
 			var b = BrandById(p.BrandId);
 			var u = p.UserId.HasValue ? UserById(p.UserId.Value) : null;
@@ -119,10 +119,10 @@ namespace WelriZoServer
 				quality = p.Quality, rating = Math.Round(p.Rating, 2), image = p.Image,
 				available = b != null && b.Available, approved = p.Approved, created_at = p.CreatedAt,
 				brand = BrandJson(b), // lists too: product cells show the brand's availability
-				user = full && u != null ? UserJson(u, false) : null,
-				comments = full ? Reviews.Where(r => r.ProductId == p.Id).OrderByDescending(r => r.CreatedAt).ThenByDescending(r => r.Id)
+				user = u != null ? UserJson(u, false) : null, // lists too: the product screen shows who added it and counts the ratings
+				comments = Reviews.Where(r => r.ProductId == p.Id).OrderByDescending(r => r.CreatedAt).ThenByDescending(r => r.Id)
 					.Select(r => new { id = r.Id, user_id = r.UserId, rating = r.Rating, comment = r.Comment, created_at = r.CreatedAt,
-						user = UserById(r.UserId) is User ru ? UserJson(ru, false) : null }).ToArray() : null };
+						user = UserById(r.UserId) is User ru ? UserJson(ru, false) : null }).ToArray() };
 		}
 
 		public object UserJson(User u, bool self, object activities = null) => new {
