@@ -135,6 +135,7 @@ namespace MonoTouch.UIKit
 				case UITextView textView: textView.Text = A(e, "text"); break;
 				case UITextField field: field.Text = A(e, "text"); field.Placeholder = A(e, "placeholder"); field.SecureTextEntry = A(e, "secureTextEntry") == "YES"; break;
 				case UISearchBar bar: bar.Placeholder = A(e, "placeholder"); break;
+				case UIImageView image: image.Image = A(e, "image") == null ? null : UIImage.FromFile(A(e, "image")); break;
 				case UIButton button:
 					foreach (var state in e.Elements("state").Where(s => A(s, "key") == "normal"))
 						button.SetTitle(A(state, "title"), UIControlState.Normal);

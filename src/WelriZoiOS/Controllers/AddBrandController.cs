@@ -122,15 +122,15 @@ namespace WelriZo.iOS
 
 			/// setup the buttons for the availability
 			_availableStoresButton.TouchUpInside += (sender, e) => {
-				_brandViewModel.Availability |= Availability.Stores;
+				_brandViewModel.Availability ^= Availability.Stores;
 				_storesCheckmark.Hidden = !_storesCheckmark.Hidden;
 			};
 			_availableOnlineButton.TouchUpInside += (sender, e) => {
-				_brandViewModel.Availability |= Availability.Online;
+				_brandViewModel.Availability ^= Availability.Online;
 				_OnlineCheckmark.Hidden = !_OnlineCheckmark.Hidden;
 			};
 			_availablePhoneButton.TouchUpInside += (sender, e) => {
-				_brandViewModel.Availability |= Availability.Phone;
+				_brandViewModel.Availability ^= Availability.Phone;
 				_phoneCheckmark.Hidden = !_phoneCheckmark.Hidden;
 			};
 
