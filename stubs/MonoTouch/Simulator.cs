@@ -46,6 +46,11 @@ namespace MonoTouch.UIKit
 
 		public override SynchronizationContext CreateCopy() { return this; }
 
+		/// <summary>The app's async void methods (event handlers…) that have not finished yet.</summary>
+		internal int Operations;
+		public override void OperationStarted() { Interlocked.Increment(ref Operations); }
+		public override void OperationCompleted() { Interlocked.Decrement(ref Operations); }
+
 		public override void Post(SendOrPostCallback d, object state)
 		{
 			lock (_queue)
@@ -162,12 +167,15 @@ namespace MonoTouch.UIKit
 			finally { SynchronizationContext.SetSynchronizationContext(previous); }
 		}
 
-		/// <summary>Runs posted work until, for 80 ms, nothing is posted and no request is in flight (timers are not waited for).</summary>
+		/// <summary>
+		/// Runs posted work until, for 80 ms, nothing is posted and no request is in flight (timers are not waited for);
+		/// for 1 s while an async handler of the app is unfinished (its work may be on the thread pool, e.g. parsing JSON).
+		/// </summary>
 		static void Settle()
 		{
 			var total = Stopwatch.StartNew();
 			var quiet = Stopwatch.StartNew();
-			while (_loop != null && total.ElapsedMilliseconds < 30000 && quiet.ElapsedMilliseconds < 80)
+			while (_loop != null && total.ElapsedMilliseconds < 30000 && quiet.ElapsedMilliseconds < (_loop.Operations > 0 ? 1000 : 80))
 				if (_loop.RunOne(10) || AFNetworkHandler.InFlight > 0)
 					quiet.Restart();
 		}

@@ -12,7 +12,7 @@ using WelriZo.Core.ViewModels;
 
 namespace WelriZo.Tests
 {
-	// Starts the backend stand-in (stubs/WelriZoServer) once, in-process on a free loopback port, and gives each
+	// Starts the backend stand-in (stubs/WelriZoServer) for each test, in-process on a free loopback port, and gives each
 	// test fresh services in ServiceContainer: a WelriZoWebService pointed at it, in-memory settings, test doubles.
 	public abstract class ServerTest
 	{
@@ -27,10 +27,10 @@ namespace WelriZo.Tests
 
 		protected ServerTest()
 		{
-			if (_server == null) {
-				_server = WelriZoServer.Program.Start(0);
-				Domain = _server.Urls.First().TrimEnd('/');
-			}
+			if (_server != null)   // a server of its own for each test: the data each test sees is the seed's
+				_server.StopAsync().Wait();
+			_server = WelriZoServer.Program.Start(0);
+			Domain = _server.Urls.First().TrimEnd('/');
 			Service = new WelriZoWebService { Domain = Domain };
 			ServiceContainer.Register<IWebService>(Service);
 			ServiceContainer.Register<ISettings>(Settings);
