@@ -547,8 +547,9 @@ namespace MonoTouch.UIKit
 						var title = button.CurrentTitle;
 						if (string.IsNullOrEmpty(title))
 							title = string.Join(" ", button.Subviews.SelectMany(s => Flatten(s, new HashSet<UIView>(), false)).Select(p => p.Trim('"')));
+						var marks = string.IsNullOrEmpty(button.CurrentTitle) ? "" : string.Join(", ", button.Subviews.SelectMany(s => Flatten(s, new HashSet<UIView>(), true)));
 						return "button" + (title != "" ? " " + Quote(title) : button.ImageView.Image != null ? " (image)" : "")
-							+ (button.Enabled ? "" : " (disabled)") + (button.Selected ? " (selected)" : "");
+							+ (button.Enabled ? "" : " (disabled)") + (button.Selected ? " (selected)" : "") + (marks == "" ? "" : " with " + marks);
 					case UITextField field:
 						var text = field.SecureTextEntry ? new string('*', (field.Text ?? "").Length) : field.Text ?? "";
 						return "text field " + Quote(text) + (text == "" && field.Placeholder != null ? " placeholder " + Quote(field.Placeholder) : "") + (field.Enabled ? "" : " (disabled)");

@@ -168,7 +168,8 @@ namespace WelriZoServer
 					}
 					if (!string.IsNullOrEmpty(password)) {
 						if (password.Length < 8) return Fail("Password is too short (minimum is 8 characters).");
-						if (password != Str(u, "password_confirmation")) return Fail("Password confirmation doesn't match Password.");
+						// as Rails' confirmation validation: checked only when a confirmation is sent (Edit Profile has none)
+						if (Str(u, "password_confirmation") != null && password != Str(u, "password_confirmation")) return Fail("Password confirmation doesn't match Password.");
 						me.Password = password;
 					}
 					if (!string.IsNullOrEmpty(email)) me.Email = email;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Http;
+using System.Reflection;
 using System.Threading.Tasks;
 using MonoTouch.UIKit;
 using WelriZo.Core.Data;
@@ -18,6 +19,8 @@ namespace WelriZo.Tests
 		protected AppTest()
 		{
 			Simulator.Stop();
+			// a fresh process: the App Overview not yet shown this run
+			typeof(HomeController).GetField("_overviewShown", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			Environment.SetEnvironmentVariable("WELRIZO_DATA", _data);
 			HttpClient.DefaultProxy = new WebProxy(Domain);
 		}

@@ -243,8 +243,8 @@ namespace WelriZo.iOS
 								break;
 
 							case 1:
-								navController.PresentViewController (_controller.Storyboard.InstantiateViewController<EditProfileController> (), true, null);
 								_userViewModel.User = _loginViewModel.User;
+								navController.PresentViewController (_controller.Storyboard.InstantiateViewController<EditProfileController> (), true, null);
 
 								_controller.HideMenu ();
 								break;
