@@ -19,8 +19,6 @@ namespace WelriZo.Tests
 		protected AppTest()
 		{
 			Simulator.Stop();
-			// a fresh process: the App Overview not yet shown this run
-			typeof(HomeController).GetField("_overviewShown", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			Environment.SetEnvironmentVariable("WELRIZO_DATA", _data);
 			HttpClient.DefaultProxy = new WebProxy(Domain);
 		}
