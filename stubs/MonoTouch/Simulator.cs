@@ -46,11 +46,6 @@ namespace MonoTouch.UIKit
 
 		public override SynchronizationContext CreateCopy() { return this; }
 
-		/// <summary>The app's async void methods (event handlers…) that have not finished yet.</summary>
-		internal int Operations;
-		public override void OperationStarted() { Interlocked.Increment(ref Operations); }
-		public override void OperationCompleted() { Interlocked.Decrement(ref Operations); }
-
 		public override void Post(SendOrPostCallback d, object state)
 		{
 			lock (_queue)
@@ -158,26 +153,35 @@ namespace MonoTouch.UIKit
 			try
 			{
 				Output.Clear();
+				var busy = BusyThreads();
 				step();
-				Settle();
+				Settle(busy);
 				new Screen(false).Print(); // makes the cells on screen, which may ask for images
-				Settle();
+				Settle(busy);
 				return Output + new Screen(true).Print();
 			}
 			finally { SynchronizationContext.SetSynchronizationContext(previous); }
 		}
 
 		/// <summary>
-		/// Runs posted work until, for 80 ms, nothing is posted and no request is in flight (timers are not waited for);
-		/// for 1 s while an async handler of the app is unfinished (its work may be on the thread pool, e.g. parsing JSON).
+		/// Runs posted work until, for 80 ms, nothing is posted, no request is in flight and the thread pool runs no more work
+		/// than before the step (the app parses JSON there); timers are not waited for.
 		/// </summary>
-		static void Settle()
+		static void Settle(int busyBefore)
 		{
 			var total = Stopwatch.StartNew();
 			var quiet = Stopwatch.StartNew();
-			while (_loop != null && total.ElapsedMilliseconds < 30000 && quiet.ElapsedMilliseconds < (_loop.Operations > 0 ? 1000 : 80))
-				if (_loop.RunOne(10) || AFNetworkHandler.InFlight > 0)
+			while (_loop != null && total.ElapsedMilliseconds < 30000 && quiet.ElapsedMilliseconds < 80)
+				if (_loop.RunOne(10) || AFNetworkHandler.InFlight > 0 || ThreadPool.PendingWorkItemCount > 0 || BusyThreads() > busyBefore)
 					quiet.Restart();
+		}
+
+		static int BusyThreads()
+		{
+			int max, available, io;
+			ThreadPool.GetMaxThreads(out max, out io);
+			ThreadPool.GetAvailableThreads(out available, out io);
+			return max - available;
 		}
 
 		static void Report(Exception ex)
