@@ -12,21 +12,6 @@ namespace WelriZo.Tests
 	// Issue 7: log in, Facebook log in, create account, forgot password, subscriptions, profile, edit profile, settings.
 	public class AccountJobsTests : AppTest
 	{
-		// A user of its own for a job that changes it.
-		async Task<string> NewUser(string name)
-		{
-			var email = name.ToLower() + Guid.NewGuid().ToString("N").Substring(0, 6) + "@example.com";
-			await Service.CreateUser(new User { Email = email, Name = name, Password = "password9", Confirm = "password9" });
-			return email;
-		}
-
-		// A command answered by the server: the simulator may stop settling while the answer is read on the thread pool.
-		string Answered(string command)
-		{
-			Run(command);
-			return Run("wait 1000");
-		}
-
 		// "S R" of the table row showing the text.
 		static string Row(string screen, string text)
 		{
@@ -54,10 +39,10 @@ namespace WelriZo.Tests
 
 			Run("type _emailEditText ben@example.com");
 			Run("type _passwordEditText wrong-password");
-			Assert.Contains("\"Invalid email or password.\"", Answered("tap _signInButton"));
+			Assert.Contains("\"Invalid email or password.\"", Run("tap _signInButton"));
 			Run("alert 0");
 			Run("type _passwordEditText password2");
-			Assert.Contains("Screen: SubscriptionsController", Answered("tap _signInButton"));
+			Assert.Contains("Screen: SubscriptionsController", Run("tap _signInButton"));
 
 			Simulator.Stop();
 			Assert.Contains("Screen: HomeController", Start());
@@ -71,10 +56,10 @@ namespace WelriZo.Tests
 			File.WriteAllText(profile, "{\"id\":\"" + Guid.NewGuid().ToString("N") + "\",\"email\":\"" + Guid.NewGuid().ToString("N") + "@example.com\",\"name\":\"Gina Fox\",\"location\":{\"name\":\"Austin, TX\"}}");
 			try {
 				OpenLogin();
-				Assert.Contains("Alert: \"Oops!\"", Answered("tap _facebook"));
+				Assert.Contains("Alert: \"Oops!\"", Run("tap _facebook"));
 				Run("alert 0");
 				Environment.SetEnvironmentVariable("WELRIZO_FACEBOOK_PROFILE", profile);
-				Assert.Contains("Screen: SubscriptionsController", Answered("tap _facebook"));
+				Assert.Contains("Screen: SubscriptionsController", Run("tap _facebook"));
 				Assert.Contains("button \"Gina Fox\"", Run("menu"));
 			} finally {
 				Environment.SetEnvironmentVariable("WELRIZO_FACEBOOK_PROFILE", null);
@@ -93,11 +78,11 @@ namespace WelriZo.Tests
 			Run("type _table[0,1].TextField Hank Hill");
 			Run("type _table[1,0].TextField password9");
 			Run("type _table[1,1].TextField password9");
-			Assert.Contains("\"Email has already been taken.\"", Answered("tap _table[2,0]._button"));
+			Assert.Contains("\"Email has already been taken.\"", Run("tap _table[2,0]._button"));
 			Run("alert 0");
 			var email = "hank" + Guid.NewGuid().ToString("N").Substring(0, 6) + "@example.com";
 			Run("type _table[0,0].TextField " + email);
-			Assert.Contains("Screen: SubscriptionsController", Answered("tap _table[2,0]._button"));
+			Assert.Contains("Screen: SubscriptionsController", Run("tap _table[2,0]._button"));
 			Assert.Equal("Hank Hill", (await Service.Login(email, "password9")).Name);
 		}
 
@@ -112,7 +97,7 @@ namespace WelriZo.Tests
 			Assert.Contains("The email address you entered is invalid!", Run("tap _sendButton"));
 			Run("alert 0");
 			Run("type _emailEditText anna@example.com");
-			var screen = Answered("tap _sendButton");
+			var screen = Run("tap _sendButton");
 			Assert.Contains("Screen: FacebookLoginController", screen);
 			Assert.DoesNotContain("Alert:", screen);
 		}
@@ -150,14 +135,14 @@ namespace WelriZo.Tests
 			Assert.Contains("_badgeStar: image", screen);
 			Assert.Contains("Bar: left (button_menu.png), right \"Edit\"", screen);
 			Assert.Contains("| \"Arrived frozen and perfect.\" | \"Reviewed Wild Alaskan Salmon\"", screen);
-			Assert.Contains("_productLabel: \"Wild Alaskan Salmon\"", Answered("select _tableView " + Row(screen, "Reviewed Wild Alaskan Salmon")));
+			Assert.Contains("_productLabel: \"Wild Alaskan Salmon\"", Run("select _tableView " + Row(screen, "Reviewed Wild Alaskan Salmon")));
 			Run("nav back");
-			Assert.Contains("_brandLabel: \"Prairie Grain Co.\"", Answered("select _tableView " + Row(screen, "Added Prairie Grain Co.")));
+			Assert.Contains("_brandLabel: \"Prairie Grain Co.\"", Run("select _tableView " + Row(screen, "Added Prairie Grain Co.")));
 			Run("nav back");
 
 			Run("tap _editDescriptionButton");
 			Run("type _editDescriptionTextView Rye too.");
-			Assert.Contains("_descriptionLabel: \"Rye too.\"", Answered("tap _post"));
+			Assert.Contains("_descriptionLabel: \"Rye too.\"", Run("tap _post"));
 			try {
 				Assert.Equal("Rye too.", (await Service.ValidateSession(user.Id)).Bio);
 			} finally {
@@ -183,7 +168,7 @@ namespace WelriZo.Tests
 			Run("tap _table[3,0]._button");
 			Run("photo " + photo);
 			Run("tap _table[4,0]._button");
-			Assert.DoesNotContain("EditProfileController", Answered("nav right"));
+			Assert.DoesNotContain("EditProfileController", Run("nav right"));
 			Assert.Contains("button \"Jo\"", Run("menu"));
 			File.Delete(photo);
 			var saved = await Service.Login("new" + email, "password10");
@@ -194,7 +179,7 @@ namespace WelriZo.Tests
 
 			Run("menu 2 1");
 			Run("type _table[0,0].TextField anna@example.com");
-			Assert.Contains("Alert: \"Oops!\"", Answered("nav right"));
+			Assert.Contains("Alert: \"Oops!\"", Run("nav right"));
 			Run("alert 0");
 			Assert.DoesNotContain("EditProfileController", Run("nav left"));
 		}

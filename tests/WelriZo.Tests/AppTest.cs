@@ -36,6 +36,14 @@ namespace WelriZo.Tests
 			return user;
 		}
 
+		// A user of its own on the server (password "password9"), for a job that changes it: its email.
+		protected async Task<string> NewUser(string name)
+		{
+			var email = name.Replace(" ", "").ToLower() + Guid.NewGuid().ToString("N").Substring(0, 6) + "@example.com";
+			await Service.CreateUser(new User { Email = email, Name = name, Password = "password9", Confirm = "password9" });
+			return email;
+		}
+
 		// Starts the app and waits out the splash screen: the screen after it.
 		protected string Start()
 		{

@@ -11,12 +11,10 @@ namespace WelriZo.Tests
 	// Issue 9: suggest a product, add a brand, news, the quality guide, about, invite, contact us, feedback.
 	public class ContributeJobsTests : AppTest
 	{
-		// A member of its own (the test server is shared by all tests), stored as signed in before the start.
+		// A member of its own, stored as signed in before the start.
 		async Task<User> NewMember(bool subscribed = true)
 		{
-			var email = Guid.NewGuid().ToString("N") + "@example.com";
-			await Service.CreateUser(new User { Email = email, Name = "New Member", Password = "password9", Confirm = "password9" });
-			return await StoredUser(email, "password9", subscribed);
+			return await StoredUser(await NewUser("New Member"), "password9", subscribed);
 		}
 
 		[Fact]

@@ -19,7 +19,6 @@ namespace WelriZo.Tests
 			await StoredUser("erin@example.com", "password5");
 			Start();
 			Run("type _searchBar " + search);
-			Run("wait 1000");
 			return Run("select _searchResults " + section + " " + row);
 		}
 
@@ -93,7 +92,6 @@ namespace WelriZo.Tests
 			Run("nav back");
 			Run("nav back");
 			Run("type _searchBar quiet orchard");
-			Run("wait 1000");
 			screen = Run("select _searchResults 2 0");
 			Assert.Contains("_brandLabel: \"Quiet Orchard\"", screen);
 			Assert.DoesNotContain("_callButton", screen);
@@ -159,7 +157,6 @@ namespace WelriZo.Tests
 			await StoredUser("erin@example.com", "password5");
 			Start();
 			Run("type _searchBar cheese");
-			Run("wait 1000");
 			var screen = Run("tap _searchResults[0,0]._quality");   // Aged Cheese
 			Assert.Contains("_bestLabel: \"" + text(5, Quality.Best) + "\"", screen);
 			Assert.Contains("_goodLabel: \"" + text(5, Quality.Good) + "\"", screen);
