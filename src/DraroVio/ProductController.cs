@@ -25,6 +25,7 @@ namespace WelriZo.iOS
 		private readonly ImageCache _cache = ServiceContainer.Resolve<ImageCache>();
 		private UIView _keyboardFooter;
 		private MediaPicker _picker = new MediaPicker();
+		private Product _product;
 		#region Constructors
 		public ProductController(IntPtr handle) : base (handle, null, true)
 		{
@@ -36,6 +37,7 @@ namespace WelriZo.iOS
 		{
 			base.ViewDidLoad();
 
+			_product = _productViewModel.Product;
 			_pendingApprovalLabel.Font = Theme.RegularSmallFont;
 			_productLabel.TextColor = Theme.DarkGray;
 			_productLabel.Font = Theme.BoldMediumFont;
@@ -114,6 +116,7 @@ namespace WelriZo.iOS
 		}
 		public override async void ViewWillAppear(bool animated)
 		{
+			_productViewModel.Product = _product;
 			base.ViewWillAppear(animated);
 
 			_rateViewModel.Clear();

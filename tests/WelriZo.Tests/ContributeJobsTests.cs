@@ -36,6 +36,7 @@ namespace WelriZo.Tests
 			var review = Run("nav right");
 			Assert.Contains("_brandLabel: \"Blue Ridge Meats\"", review);
 			Assert.Contains("_productLabel: \"" + name + "\"", review);
+			Assert.Contains("_productImage: image", review);
 			Assert.Contains("_titleLabel: \"Thank You!\"", Run("nav right"));
 			File.Delete(file);
 
@@ -44,6 +45,15 @@ namespace WelriZo.Tests
 			Assert.Equal("Blue Ridge Meats", (await Service.GetProduct(added.ProductId.Value)).BrandName);
 			Assert.Equal(png, await new HttpClient().GetByteArrayAsync(Domain + added.PhotoUrl));
 			Assert.Contains("Window: FlyoutController > MainNavController [Browse Products]\n", Run("tap _okayButton"));
+
+			Run("nav right");
+			Run("tap _nextButton");
+			Run("type _searchBar Blue Ridge");
+			Run("select SearchDisplayController.SearchResultsTableView 0 0");
+			review = Run("nav right");
+			Assert.Contains("Screen: ReviewProductController", review);
+			Assert.DoesNotContain("_productLabel", review);   // a new suggestion starts with no name
+			Assert.DoesNotContain("_productImage", review);   // and no photo
 		}
 
 		[Fact]

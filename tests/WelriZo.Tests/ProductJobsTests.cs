@@ -46,6 +46,9 @@ namespace WelriZo.Tests
 			Assert.Contains("_nameLabel: \"Ben Carter\"", Run("select _tableView 2 1"));
 			Run("nav back");
 			Assert.Contains("_brandLabel: \"Wild Harvest Farm\"", Run("select _tableView 0 0"));
+			Assert.Contains("_productLabel: \"Heirloom Tomatoes\"", Run("select _tableView 1 1"));   // another of its products
+			Run("nav back");
+			Assert.Contains("_productLabel: \"Farmer's Cheese\"", Run("nav back"));   // the product it was opened for
 		}
 
 		[Fact]
@@ -111,7 +114,12 @@ namespace WelriZo.Tests
 			Run("alert 0");
 			Run("nav right");
 			Run("alert 2");
+			Run("type _issueTextView Typed then cancelled.");
 			Assert.DoesNotContain("FlagController", Run("tap _cancelBarButton"));
+			Run("nav right");
+			Run("alert 2");
+			Assert.Contains("\"Message can't be blank.\"", Run("tap _flagButton"));   // the cancelled text is not sent
+			Run("alert 0");
 
 			Run("select _tableView 0 0");
 			Run("nav right");
@@ -165,6 +173,18 @@ namespace WelriZo.Tests
 
 			Run("select _searchResults 1 0");   // Farmer's Cheese, a Fresh Cheese
 			Assert.Contains("_bestLabel: \"" + text(6, Quality.Best) + "\"", Run("tap _qualityButton"));
+
+			Run("tap _closeButton");
+			Run("nav back");
+			Run("tap _searchBar/1");
+			Run("tap _scrollView/0");   // Milk
+			Run("select _searchResults 1 0");   // Raw Whole Milk
+			Run("select _tableView 0 0");
+			Assert.Contains("_productLabel: \"Raw Cheddar\"", Run("select _tableView 1 1"));   // an Aged Cheese
+			Run("nav back");
+			Run("nav back");
+			Run("nav back");
+			Assert.Contains("_bestLabel: \"" + text(23, Quality.Best) + "\"", Run("nav right"));   // the Milk bar's Quality
 		}
 	}
 

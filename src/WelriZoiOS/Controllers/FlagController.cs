@@ -132,6 +132,7 @@ namespace WelriZo.iOS
 		{
 			base.ViewWillAppear(animated);
 
+			_flagViewModel.Message = null;
 			if (IsBrand)
 			{
 				_navBar.Title = "Flag Brand";

@@ -27,6 +27,8 @@ namespace WelriZo.iOS
 				_controller = controller;
 
 				_canBeSelected = _productViewModel.FromHomeScreen;
+				_productViewModel.Name = null;
+				_productViewModel.Photo = null;
 				_productCell = _controller._tableView.DequeueReusableCell(ProductCellName) as TextFieldCell;
 				_productCell.BackgroundView = new UIImageView { Image = Theme.RowTop };
 				_productCell.TextLabel.Text = "Product";

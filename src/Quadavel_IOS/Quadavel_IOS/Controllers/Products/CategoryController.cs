@@ -173,7 +173,6 @@ namespace WelriZo.iOS
 			_searchViewModel.Sort = searchViewModel.Sort;
 
 			Title = _searchViewModel.Category.Name;
-			_productViewModel.QualityCategoryId = _searchViewModel.Category.Id;
 			switch (searchViewModel.Sort) {
 			case Sort.Alphabetical:
 				_categorySegmentControl.SelectedSegment = 0;
@@ -207,6 +206,7 @@ namespace WelriZo.iOS
 		{
 			base.ViewWillAppear (animated);
 
+			_productViewModel.QualityCategoryId = _searchViewModel.Category.Id;
 			_searchViewModel.IsBusyChanged += OnSearchBusyChanged;
 		}
 
