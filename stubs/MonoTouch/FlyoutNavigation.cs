@@ -53,7 +53,6 @@ namespace FlyoutNavigation
 					if (IsViewLoaded && _child == value) View.AddSubview(value.View);
 				}
 				if (onScreen && old != null) old.SendDidDisappear(false);
-				if (onScreen && value != null && _child == value) value.SendDidAppear(false);
 			}
 		}
 

@@ -40,9 +40,7 @@ namespace MonoTouch.Foundation
 	public class NSObject : IDisposable
 	{
 		public NSObject() { }
-		public NSObject(IntPtr handle) { Handle = handle; }
-
-		public IntPtr Handle { get; protected set; }
+		public NSObject(IntPtr handle) { }
 
 		public virtual void AwakeFromNib() { }
 
@@ -56,15 +54,6 @@ namespace MonoTouch.Foundation
 				context.Post(_ => action(), null);
 			else
 				action();
-		}
-
-		public void InvokeOnMainThread(NSAction action)
-		{
-			var context = UIApplication.MainContext;
-			if (context == null || context == SynchronizationContext.Current)
-				action();
-			else
-				context.Send(_ => action(), null);
 		}
 
 		public void Dispose()
@@ -96,12 +85,12 @@ namespace MonoTouch.Foundation
 
 	public class NSDecimalNumber : NSNumber
 	{
-		public NSDecimalNumber(decimal value) : base(value) { }
+		NSDecimalNumber() : base(0m) { }
 	}
 
 	public class NSLocale : NSObject
 	{
-		public string CurrencySymbol { get; internal set; } = "$";
+		public string CurrencySymbol { get; private set; }
 	}
 
 	public class NSValue : NSObject
@@ -264,21 +253,17 @@ namespace MonoTouch.Foundation
 
 	public class NSNotification : NSObject
 	{
-		internal NSNotification(string name, NSObject obj, NSDictionary userInfo)
+		internal NSNotification(string name, NSDictionary userInfo)
 		{
 			Name = name;
-			Object = obj;
 			UserInfo = userInfo;
 		}
 		public string Name { get; private set; }
-		public NSObject Object { get; private set; }
 		public NSDictionary UserInfo { get; private set; }
 	}
 
 	public class NSNotificationEventArgs : EventArgs
 	{
-		public NSNotificationEventArgs(NSNotification notification) { Notification = notification; }
-		public NSNotification Notification { get; private set; }
 	}
 
 	/// <summary>Observers by name (and optional sender); posting delivers at once, on the poster's thread, as iOS does.</summary>
@@ -327,7 +312,7 @@ namespace MonoTouch.Foundation
 
 		public void PostNotificationName(string aName, NSObject anObject, NSDictionary aUserInfo)
 		{
-			var notification = new NSNotification(aName, anObject, aUserInfo);
+			var notification = new NSNotification(aName, aUserInfo);
 			Observer[] targets;
 			lock (_observers)
 				targets = _observers.Where(o => (o.Name == null || o.Name == aName) && (o.Sender == null || o.Sender == anObject)).ToArray();

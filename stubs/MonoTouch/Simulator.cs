@@ -92,7 +92,7 @@ namespace MonoTouch.UIKit
 	}
 
 	/// <summary>
-	/// The simulator (DESIGN.md "The simulator"), on the caller's thread: Start launches the app, Run runs a command and answers
+	/// The simulator (README.md "Simulator commands"), on the caller's thread: Start launches the app, Run runs a command and answers
 	/// what it printed (errors, exceptions) and then the screen, Stop ends the app and resets the stand-in's state.
 	/// </summary>
 	internal static partial class Simulator

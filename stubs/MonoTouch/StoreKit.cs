@@ -1,28 +1,23 @@
 // Stand-in for MonoTouch.StoreKit (the App Store): nothing is sold and every payment fails, unless a test's own call says otherwise.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using MonoTouch.Foundation;
 
 namespace MonoTouch.StoreKit
 {
+	/// <summary>None is ever made: the store sells nothing.</summary>
 	public class SKProduct : NSObject
 	{
-		internal SKProduct(string id, decimal price)
-		{
-			ProductIdentifier = id;
-			Price = new NSDecimalNumber(price);
-		}
+		SKProduct() { }
 		public string ProductIdentifier { get; private set; }
 		public NSDecimalNumber Price { get; private set; }
-		public NSLocale PriceLocale { get; } = new NSLocale();
+		public NSLocale PriceLocale { get; private set; }
 	}
 
 	public class SKProductsResponse : NSObject
 	{
-		internal SKProductsResponse(SKProduct[] products, string[] invalid) { Products = products; InvalidProducts = invalid; }
+		internal SKProductsResponse(SKProduct[] products) { Products = products; }
 		public SKProduct[] Products { get; private set; }
-		public string[] InvalidProducts { get; private set; }
 	}
 
 	public class SKProductsRequestResponseEventArgs : EventArgs
@@ -37,18 +32,10 @@ namespace MonoTouch.StoreKit
 		public NSError Error { get; private set; }
 	}
 
-	/// <summary>Answers (posted to the main loop) with no products: every id is invalid, unless a test put it in TestProducts.</summary>
+	/// <summary>Answers (posted to the main loop) with no products: every id is invalid.</summary>
 	public class SKProductsRequest : NSObject
 	{
-		/// <summary>Products on sale, by id, with their price: empty; only a test fills it.</summary>
-		internal static readonly Dictionary<string, decimal> TestProducts = new Dictionary<string, decimal>();
-
-		readonly string[] _ids;
-
-		public SKProductsRequest(NSSet productIdentifiers)
-		{
-			_ids = productIdentifiers == null ? new string[0] : productIdentifiers.Items.Select(i => i.ToString()).ToArray();
-		}
+		public SKProductsRequest(NSSet productIdentifiers) { }
 
 		public event EventHandler<SKProductsRequestResponseEventArgs> ReceivedResponse;
 		/// <summary>Never raised: the store always answers.</summary>
@@ -56,24 +43,18 @@ namespace MonoTouch.StoreKit
 
 		public void Start()
 		{
-			SKProduct[] products;
-			lock (TestProducts)
-				products = _ids.Where(TestProducts.ContainsKey).Select(id => new SKProduct(id, TestProducts[id])).ToArray();
-			var response = new SKProductsResponse(products, _ids.Except(products.Select(p => p.ProductIdentifier)).ToArray());
+			var response = new SKProductsResponse(new SKProduct[0]);
 			PostToMain(() =>
 			{
 				var handler = ReceivedResponse;
 				if (handler != null) handler(this, new SKProductsRequestResponseEventArgs(response));
 			});
 		}
-
-		public void Cancel() { ReceivedResponse = null; }
 	}
 
 	public class SKPayment : NSObject
 	{
 		SKPayment(string id) { ProductIdentifier = id; }
-		public static SKPayment PaymentWithProduct(SKProduct product) { return new SKPayment(product.ProductIdentifier); }
 		public static SKPayment PaymentWithProduct(string identifier) { return new SKPayment(identifier); }
 		public string ProductIdentifier { get; private set; }
 	}
@@ -105,7 +86,6 @@ namespace MonoTouch.StoreKit
 
 		public static SKPaymentQueue DefaultQueue { get; } = new SKPaymentQueue();
 		public void AddTransactionObserver(SKPaymentTransactionObserver observer) { lock (_observers) _observers.Add(observer); }
-		public void RemoveTransactionObserver(SKPaymentTransactionObserver observer) { lock (_observers) _observers.Remove(observer); }
 
 		public void AddPayment(SKPayment payment)
 		{

@@ -52,7 +52,7 @@ namespace MonoTouch.UIKit
 		{
 			public static NSObject ObserveDidBecomeActive(EventHandler<NSNotificationEventArgs> handler)
 			{
-				return NSNotificationCenter.DefaultCenter.AddObserver(DidBecomeActiveNotification, n => handler(null, new NSNotificationEventArgs(n)));
+				return NSNotificationCenter.DefaultCenter.AddObserver(DidBecomeActiveNotification, n => handler(null, new NSNotificationEventArgs()));
 			}
 		}
 
@@ -68,7 +68,7 @@ namespace MonoTouch.UIKit
 			}
 		}
 
-		/// <summary>The simulator's main loop and commands (DESIGN.md "The simulator"), written in another file of this library.</summary>
+		/// <summary>The simulator's main loop and commands (README.md "Simulator commands"), written in another file of this library.</summary>
 		static partial void RunSimulator(string[] args, string delegateClassName, ref bool handled);
 
 		/// <summary>

@@ -113,7 +113,6 @@ namespace MonoTouch.UIKit
 
 		public NSData AsJPEG() { return NSData.FromArray(Bytes); }
 		public NSData AsJPEG(float compressionQuality) { return NSData.FromArray(Bytes); }
-		public NSData AsPNG() { return NSData.FromArray(Bytes); }
 
 		public override string ToString() { return Name ?? ("image " + Size.Width + "x" + Size.Height); }
 	}

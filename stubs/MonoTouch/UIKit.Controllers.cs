@@ -62,7 +62,6 @@ namespace MonoTouch.UIKit
 
 		public virtual void ViewDidLoad() { }
 		public virtual void ViewWillAppear(bool animated) { }
-		public virtual void ViewDidAppear(bool animated) { }
 		public virtual void ViewWillDisappear(bool animated) { }
 		public virtual void ViewDidDisappear(bool animated) { }
 		public virtual UIInterfaceOrientationMask GetSupportedInterfaceOrientations() { return UIInterfaceOrientationMask.Portrait; }
@@ -108,13 +107,6 @@ namespace MonoTouch.UIKit
 			ViewWillAppear(animated);
 			foreach (var child in AppearanceChildren.ToArray())
 				child.SendWillAppear(animated);
-		}
-
-		internal void SendDidAppear(bool animated)
-		{
-			ViewDidAppear(animated);
-			foreach (var child in AppearanceChildren.ToArray())
-				child.SendDidAppear(animated);
 		}
 
 		internal void SendWillDisappear(bool animated)
@@ -170,7 +162,6 @@ namespace MonoTouch.UIKit
 				viewControllerToPresent.SendWillAppear(animated);
 				window.AddSubview(viewControllerToPresent.View);
 				host.SendDidDisappear(animated);
-				viewControllerToPresent.SendDidAppear(animated);
 			}
 			if (completionHandler != null)
 				completionHandler();
@@ -201,10 +192,7 @@ namespace MonoTouch.UIKit
 				if (presented.IsViewLoaded)
 					presented.View.RemoveFromSuperview();
 				if (onScreen)
-				{
 					presented.SendDidDisappear(animated);
-					host.SendDidAppear(animated);
-				}
 			}
 			if (completionHandler != null)
 				completionHandler();
@@ -212,27 +200,14 @@ namespace MonoTouch.UIKit
 
 		// ---- Segues ----
 
-		/// <summary>Performs the storyboard's segue: PrepareForSegue, then the segue (push, or modal presentation). An unknown identifier throws, as in iOS.</summary>
+		/// <summary>Performs the storyboard's segue (push, or modal presentation). An unknown identifier throws, as in iOS.</summary>
 		public virtual void PerformSegue(string identifier, NSObject sender)
 		{
 			var segue = Storyboard == null ? null : Storyboard.CreateSegue(this, identifier);
 			if (segue == null)
 				throw new InvalidOperationException("Receiver (" + GetType().Name + ") has no segue with identifier '" + identifier + "'");
-			PrepareForSegue(segue, sender);
 			segue.Perform();
 		}
-
-		/// <summary>A segue the storyboard triggers (a button's or bar button item's): ShouldPerformSegue, PrepareForSegue, then the segue.</summary>
-		internal void TriggerSegue(UIStoryboardSegue segue, NSObject sender)
-		{
-			if (!ShouldPerformSegue(segue.Identifier, sender))
-				return;
-			PrepareForSegue(segue, sender);
-			segue.Perform();
-		}
-
-		public virtual void PrepareForSegue(UIStoryboardSegue segue, NSObject sender) { }
-		public virtual bool ShouldPerformSegue(string segueIdentifier, NSObject sender) { return true; }
 
 		public override string ToString() { return GetType().Name; }
 	}
@@ -322,7 +297,6 @@ namespace MonoTouch.UIKit
 			{
 				AttachTop();
 				if (oldTop != null) oldTop.SendDidDisappear(animated);
-				if (newTop != null) newTop.SendDidAppear(animated);
 			}
 		}
 

@@ -74,7 +74,6 @@ namespace MonoTouch.UIKit
 
 		public static UIButton FromType(UIButtonType type) { return new UIButton(type); }
 
-		public UILabel TitleLabel { get { return _titleLabel; } }
 		public UIImageView ImageView { get { return _imageView; } }
 		public UIFont Font { get { return _titleLabel.Font; } set { _titleLabel.Font = value; } }
 

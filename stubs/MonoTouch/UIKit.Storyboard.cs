@@ -199,7 +199,7 @@ namespace MonoTouch.UIKit
 			{
 				EventHandler handler;
 				if (c.Name.LocalName == "segue")
-					handler = (sender, args) => controller.TriggerSegue(MakeSegue(c, controller), sender as NSObject);
+					handler = (sender, args) => MakeSegue(c, controller).Perform();
 				else if (c.Name.LocalName == "action")
 					handler = (sender, args) => Act(Find(objects, A(c, "destination")) ?? controller, A(c, "selector"), sender);
 				else

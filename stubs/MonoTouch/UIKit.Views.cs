@@ -54,9 +54,7 @@ namespace MonoTouch.UIKit
 	public static class UIKeyboard
 	{
 		public static readonly NSString WillShowNotification = new NSString("UIKeyboardWillShowNotification");
-		public static readonly NSString DidShowNotification = new NSString("UIKeyboardDidShowNotification");
 		public static readonly NSString WillHideNotification = new NSString("UIKeyboardWillHideNotification");
-		public static readonly NSString DidHideNotification = new NSString("UIKeyboardDidHideNotification");
 		public static readonly NSString FrameEndUserInfoKey = new NSString("UIKeyboardFrameEndUserInfoKey");
 
 		static readonly RectangleF Shown = new RectangleF(0, 568 - 216, 320, 216);
@@ -70,7 +68,6 @@ namespace MonoTouch.UIKit
 				return;
 			Visible = true;
 			Post(WillShowNotification, Shown);
-			Post(DidShowNotification, Shown);
 		}
 
 		internal static void Hide()
@@ -79,7 +76,6 @@ namespace MonoTouch.UIKit
 				return;
 			Visible = false;
 			Post(WillHideNotification, Hidden);
-			Post(DidHideNotification, Hidden);
 		}
 
 		static void Post(string name, RectangleF frame)
@@ -297,8 +293,6 @@ namespace MonoTouch.UIKit
 					InsertSubview(value.View, 0);
 				if (old != null)
 					old.SendDidDisappear(false);
-				if (still)
-					value.SendDidAppear(false);
 			}
 		}
 
@@ -315,7 +309,6 @@ namespace MonoTouch.UIKit
 			if (_root != root)
 				return;
 			InsertSubview(root.View, 0);
-			root.SendDidAppear(false);
 		}
 	}
 

@@ -3,7 +3,7 @@
 // src/WelriZoOSX/WelriZo.Core/API/WelriZoWebService.cs and src/WelriZoEverythingElse/WelriZo.Core/Data/iTunesServer.cs
 // from in-memory data seeded from seed.json, plus the photos it stores. It listens on 127.0.0.1 only; the app
 // reaches it through http_proxy=http://127.0.0.1:PORT (Kestrel serves absolute-form targets by their path).
-//   dotnet run --project stubs/WelriZoServer -- [--port N | --urls http://127.0.0.1:N] [--data seed.json] [--uploads DIR] [--quiet]
+//   dotnet run --project stubs/WelriZoServer -- [--port N] [--quiet]
 using System.Net;
 using System.Text.Json;
 using System.Text.Json.Nodes;
@@ -17,40 +17,34 @@ namespace WelriZoServer
 
 		public static void Main(string[] args)
 		{
-			int port = 5080; string data = null, uploads = null; bool log = true;
+			int port = 5080; bool log = true;
 			for (int i = 0; i < args.Length; i++) {
 				string next = i + 1 < args.Length ? args[i + 1] : null;
 				switch (args[i]) {
 				case "--port": port = int.Parse(next); i++; break;
-				case "--urls": port = new Uri(next.Split(';')[0].Replace("*", "localhost").Replace("+", "localhost")).Port; i++; break;
-				case "--data": data = next; i++; break;
-				case "--uploads": uploads = next; i++; break;
 				case "--quiet": log = false; break;
 				}
 			}
-			var app = Start(port, data, uploads, log);
+			var app = Start(port, log);
 			Console.WriteLine("WelriZoServer (stand-in backend) listening on " + app.Urls.First());
 			app.WaitForShutdown();
 		}
 
 		/// <summary>Starts the server on 127.0.0.1:port (0: any free port, see app.Urls) and answers it, started.</summary>
-		public static WebApplication Start(int port, string dataFile = null, string uploadsDir = null, bool log = false)
+		public static WebApplication Start(int port, bool log = false)
 		{
-			dataFile ??= Path.Combine(AppContext.BaseDirectory, "seed.json");
-			bool ownUploads = uploadsDir == null;
-			uploadsDir = Path.GetFullPath(uploadsDir ?? Path.Combine(Path.GetTempPath(), "welrizo-server", Guid.NewGuid().ToString("N")));
-			var store = Store.Load(dataFile, uploadsDir);
+			var uploadsDir = Path.Combine(Path.GetTempPath(), "welrizo-server", Guid.NewGuid().ToString("N"));
+			var store = Store.Load(Path.Combine(AppContext.BaseDirectory, "seed.json"), uploadsDir);
 
 			var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.Logging.ClearProviders();
 			builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, port));
 			builder.Services.AddSingleton(store);
 			var app = builder.Build();
-			if (ownUploads) {   // a folder of its own is removed when the server stops or the process ends (tests)
-				void Remove() { try { if (Directory.Exists(uploadsDir)) Directory.Delete(uploadsDir, true); } catch (IOException) { } }
-				app.Lifetime.ApplicationStopped.Register(Remove);
-				AppDomain.CurrentDomain.ProcessExit += (_, _) => Remove();
-			}
+			// its uploads folder is removed when the server stops or the process ends (tests)
+			void Remove() { try { if (Directory.Exists(uploadsDir)) Directory.Delete(uploadsDir, true); } catch (IOException) { } }
+			app.Lifetime.ApplicationStopped.Register(Remove);
+			AppDomain.CurrentDomain.ProcessExit += (_, _) => Remove();
 
 			app.Use(async (ctx, next) => {
 				try {

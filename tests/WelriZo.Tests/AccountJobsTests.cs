@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using MonoTouch.StoreKit;
 using MonoTouch.UIKit;
 using WelriZo.Core.Data;
 using WelriZo.iOS;
@@ -113,10 +114,15 @@ namespace WelriZo.Tests
 			Assert.Contains("_annualButton: button \"Annual Plan\"", screen);
 			Assert.Contains("Alert: \"Oops!\"", Run("tap _annualButton"));
 			Assert.Null((await Service.ValidateSession(user.Id)).Subscription);
+			Run("alert 0");
 
-			Simulator.Stop();
-			await StoredUser(email, "password9");
-			Start();
+			SKPaymentQueue.TestApprovesPayments = true;   // this test's own payment goes through
+			try {
+				Assert.Contains("Screen: HomeController", Run("tap _annualButton"));
+			} finally {
+				SKPaymentQueue.TestApprovesPayments = false;
+			}
+			Assert.Equal("com.alsavio.welrizo.oneyear", (await Service.ValidateSession(user.Id)).SubscriptionType);
 			screen = Run("menu 2 0");
 			Assert.Contains("_annualButton: button \"Annual Plan\" (disabled) with image", screen);
 			Assert.Contains("_6monthButton: button \"6 Months\" (disabled)\n", screen);

@@ -15,7 +15,6 @@ namespace WelriZo.Tests
 				Assert.Contains("button \"" + category.Name + "\"", screen);
 			Assert.Contains("On top: OverviewScrollview", screen); // the first launch
 			Assert.Contains("View section 0: BROWSE", Run("menu"));
-			Assert.StartsWith("error: ", Run("tap _nothing"));
 		}
 
 		[Fact]

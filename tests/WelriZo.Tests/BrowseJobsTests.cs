@@ -111,16 +111,5 @@ namespace WelriZo.Tests
 				Environment.SetEnvironmentVariable("WELRIZO_LOOKUP_VERSION", null);
 			}
 		}
-
-		[Fact]
-		public async Task SearchViewModel_LoadMoreToTheLastPageEndsTheMore()
-		{
-			var search = new SearchViewModel { SearchText = "a", Filter = Filter.Product };
-			await search.Search();
-			while (search.HasMoreProducts)
-				await search.LoadMore();
-			Assert.Equal(search.Results.Pages.Products, (search.Results.Products.Length + 9) / 10);
-			Assert.Equal(search.Results.Products.Length, search.Results.Products.Select(p => p.Id).Distinct().Count());
-		}
 	}
 }

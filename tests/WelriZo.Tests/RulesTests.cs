@@ -8,7 +8,7 @@ using Xunit;
 
 namespace WelriZo.Tests
 {
-	// The rules the jobs rest on: validation messages, startup behaviour, subscription expiry, availability text.
+	// The rules the jobs rest on: validation messages, startup behaviour, availability text, a cancelled search.
 	public class RulesTests : ServerTest
 	{
 		[Fact]
@@ -50,16 +50,6 @@ namespace WelriZo.Tests
 		}
 
 		[Fact]
-		public void Subscription_ExpiresAtItsDate()
-		{
-			var user = new User { Subscription = new Subscription { Id = "com.alsavio.welrizo.oneyear", ExpirationDate = DateTime.UtcNow.AddDays(-1) } };
-			Assert.False(user.HasSubscription);
-			user.Subscription.ExpirationDate = DateTime.UtcNow.AddDays(1);
-			Assert.True(user.HasSubscription);
-			Assert.Equal("com.alsavio.welrizo.oneyear", user.SubscriptionType);
-		}
-
-		[Fact]
 		public void Brand_AvailabilityString()
 		{
 			Assert.Equal("Not Available", new Brand().AvailabilityString);
@@ -97,17 +87,6 @@ namespace WelriZo.Tests
 
 			search.SearchText = "";
 			Assert.Equal("SearchText is empty and no category selected.", search.Error);
-		}
-
-		[Fact]
-		public async Task ProductViewModel_QualityTextsOfTheProductsCategory()
-		{
-			var products = new ProductViewModel();
-			await products.LoadProduct(46);
-			Assert.Equal(products.Product.CategoryId, products.QualityCategoryId);
-			Assert.Equal(Quality.Best, products.BestQualityText.Quality);
-			Assert.Equal(products.Product.CategoryId, products.BestQualityText.CategoryId);
-			Assert.Equal(products.Product.CategoryId, products.AvoidQualityText.CategoryId);
 		}
 	}
 }

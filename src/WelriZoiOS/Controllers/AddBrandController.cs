@@ -156,7 +156,8 @@ namespace WelriZo.iOS
 		{
 			try
 			{
-				if (!_brandViewModel.IsValid) {
+				if (!_brandViewModel.IsValid)
+				{
 					new UIAlertView("Missing Info", _brandViewModel.Error, null, "Ok").Show();
 					return;
 				}

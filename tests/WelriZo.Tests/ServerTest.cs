@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
@@ -7,13 +5,14 @@ using WelriZo.Core;
 using WelriZo.Core.API;
 using WelriZo.Core.Data;
 using WelriZo.Core.ViewModels;
+using WelriZo.iOS;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace WelriZo.Tests
 {
 	// Starts the backend stand-in (stubs/WelriZoServer) for each test, in-process on a free loopback port, and gives each
-	// test fresh services in ServiceContainer: a WelriZoWebService pointed at it, in-memory settings, test doubles.
+	// test fresh services in ServiceContainer: a WelriZoWebService pointed at it, in-memory settings, the app's Facebook service.
 	public abstract class ServerTest
 	{
 		static WebApplication _server;
@@ -21,8 +20,6 @@ namespace WelriZo.Tests
 
 		protected readonly WelriZoWebService Service;
 		protected readonly MemorySettings Settings = new MemorySettings();
-		protected readonly TestFacebook Facebook = new TestFacebook();
-		protected readonly Toasts Toasts = new Toasts();
 		protected readonly LoginViewModel Login;
 
 		protected ServerTest()
@@ -34,8 +31,7 @@ namespace WelriZo.Tests
 			Service = new WelriZoWebService { Domain = Domain };
 			ServiceContainer.Register<IWebService>(Service);
 			ServiceContainer.Register<ISettings>(Settings);
-			ServiceContainer.Register<IFacebookService>(Facebook);
-			ServiceContainer.Register<IToastService>(Toasts);
+			ServiceContainer.Register<IFacebookService>(new AppleFacebookService());
 			Login = new LoginViewModel();
 			ServiceContainer.Register(Login);
 		}
@@ -59,21 +55,6 @@ namespace WelriZo.Tests
 		public bool Tutorial2 { get; set; }
 		public bool Tutorial3 { get; set; }
 		public bool Tutorial4 { get; set; }
-		public int Saves;
-		public void Save() { Saves++; }
-	}
-
-	public class TestFacebook : IFacebookService
-	{
-		public User Profile;
-		public Task<User> Login() => Profile == null ? Task.FromException<User>(new Exception("Facebook login failed.")) : Task.FromResult(Profile);
-		public void Logout() { }
-		public void Share(string name, string url, string photoUrl, string description) { }
-	}
-
-	public class Toasts : IToastService
-	{
-		public readonly List<string> Shown = new List<string>();
-		public void ShowToast(string message) { Shown.Add(message); }
+		public void Save() { }
 	}
 }
