@@ -1,8 +1,5 @@
 using System;
-using System.Linq;
 using System.Threading.Tasks;
-using WelriZo.Core.Data;
-using WelriZo.Core.ViewModels;
 using Xunit;
 
 namespace WelriZo.Tests
