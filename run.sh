@@ -7,6 +7,9 @@ set -e
 cd "$(dirname "$0")"
 dotnet build WelriZo.sln -nologo -v q -clp:ErrorsOnly >&2
 export WELRIZO_DATA="${WELRIZO_DATA:-$PWD/.simulator}"
+# The backend stand-in's certificate, which the iOS stand-in trusts (a server started by hand is given the same).
+export WELRIZO_SERVER_CERT="${WELRIZO_SERVER_CERT:-$WELRIZO_DATA/server.cer}"
+mkdir -p "$WELRIZO_DATA"
 # WELRIZO_SERVER_PORT: use a backend stand-in already running on that 127.0.0.1 port (e.g. one given data first).
 PORT="$WELRIZO_SERVER_PORT"
 if [ -z "$PORT" ]; then
@@ -16,5 +19,6 @@ if [ -z "$PORT" ]; then
 	trap 'kill $SERVER 2>/dev/null' EXIT
 	until python3 -c "import socket; socket.create_connection(('127.0.0.1', $PORT))" 2>/dev/null; do kill -0 $SERVER || exit 1; sleep 0.2; done
 fi
-http_proxy="http://127.0.0.1:$PORT" HTTP_PROXY="http://127.0.0.1:$PORT" no_proxy= NO_PROXY= \
+http_proxy="http://127.0.0.1:$PORT" HTTP_PROXY="http://127.0.0.1:$PORT" https_proxy="http://127.0.0.1:$PORT" HTTPS_PROXY="http://127.0.0.1:$PORT" \
+	no_proxy= NO_PROXY= \
 	dotnet src/WelriZo.iOS/bin/Debug/net10.0/WelriZo.iOS.dll "$@"

@@ -1,5 +1,9 @@
 // Stand-in for the ModernHttpClient component (native iOS networking): hands on to .NET's HttpClientHandler.
+using System;
+using System.IO;
+using System.Linq;
 using System.Net.Http;
+using System.Net.Security;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -8,6 +12,15 @@ namespace ModernHttpClient
 	public class AFNetworkHandler : HttpClientHandler
 	{
 		static int _inFlight;
+
+		// The device trusts the backend stand-in's certificate (the file named by WELRIZO_SERVER_CERT) as iOS trusts
+		// the real server's; its host name is checked as any other.
+		public AFNetworkHandler()
+		{
+			ServerCertificateCustomValidationCallback = (request, certificate, chain, errors) => errors == SslPolicyErrors.None
+				|| errors == SslPolicyErrors.RemoteCertificateChainErrors && File.Exists(Environment.GetEnvironmentVariable("WELRIZO_SERVER_CERT") ?? "")
+				&& certificate.RawData.SequenceEqual(File.ReadAllBytes(Environment.GetEnvironmentVariable("WELRIZO_SERVER_CERT")));
+		}
 
 		/// <summary>Requests sent and not yet answered (the simulator lets them settle).</summary>
 		internal static int InFlight { get { return Volatile.Read(ref _inFlight); } }

@@ -1,11 +1,19 @@
-// Stand-in for the Find WelriZo app's backend server (http://beta.service.example/api/...) and for the
+// Stand-in for the Find WelriZo app's backend server (https://beta.service.example/api/...) and for the
 // iTunes lookup (http://itunes.apple.com/lookup), which can't be had here. It serves exactly the calls of
 // src/WelriZoOSX/WelriZo.Core/API/WelriZoWebService.cs and src/WelriZoEverythingElse/WelriZo.Core/Data/iTunesServer.cs
 // from in-memory data seeded from seed.json, plus the photos it stores. It listens on 127.0.0.1 only; the app
-// reaches it through http_proxy=http://127.0.0.1:PORT (Kestrel serves absolute-form targets by their path).
+// reaches it through http_proxy and https_proxy=http://127.0.0.1:PORT (Kestrel serves absolute-form targets by
+// their path; a CONNECT is tunnelled to its TLS endpoint, whose self-signed certificate for beta.service.example
+// it writes to the file named by WELRIZO_SERVER_CERT, which the iOS stand-in trusts).
 //   dotnet run --project stubs/WelriZoServer -- [--port N] [--quiet]
+using System.Buffers;
+using System.IO.Pipelines;
 using System.Net;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Text.Json;
+using Microsoft.AspNetCore.Connections;
 using System.Text.Json.Nodes;
 
 namespace WelriZoServer
@@ -26,11 +34,11 @@ namespace WelriZoServer
 				}
 			}
 			var app = Start(port, log);
-			Console.WriteLine("WelriZoServer (stand-in backend) listening on " + app.Urls.First());
+			Console.WriteLine("WelriZoServer (stand-in backend) listening on " + app.Urls.First(u => u.StartsWith("http:")));
 			app.WaitForShutdown();
 		}
 
-		/// <summary>Starts the server on 127.0.0.1:port (0: any free port, see app.Urls) and answers it, started.</summary>
+		/// <summary>Starts the server on 127.0.0.1:port (0: any free port, see app.Urls: the http one) and answers it, started.</summary>
 		public static WebApplication Start(int port, bool log = false)
 		{
 			var uploadsDir = Path.Combine(Path.GetTempPath(), "welrizo-server", Guid.NewGuid().ToString("N"));
@@ -38,7 +46,12 @@ namespace WelriZoServer
 
 			var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.Logging.ClearProviders();
-			builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, port));
+			var cert = Certificate();
+			int tlsPort = 0;
+			builder.WebHost.ConfigureKestrel(k => {
+				k.Listen(IPAddress.Loopback, port, l => l.Use(next => c => Tunnel(c, next, tlsPort)));
+				k.Listen(IPAddress.Loopback, 0, l => l.UseHttps(cert));
+			});
 			builder.Services.AddSingleton(store);
 			var app = builder.Build();
 			// its uploads folder is removed when the server stops or the process ends (tests)
@@ -59,7 +72,42 @@ namespace WelriZoServer
 			});
 			Routes(app, store);
 			app.StartAsync().GetAwaiter().GetResult();
+			tlsPort = new Uri(app.Urls.First(u => u.StartsWith("https:"))).Port;
 			return app;
+		}
+
+		// A self-signed certificate for the backend's host, written (without its key) where WELRIZO_SERVER_CERT names.
+		static X509Certificate2 Certificate()
+		{
+			using var key = RSA.Create(2048);
+			var request = new CertificateRequest("CN=beta.service.example", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+			var names = new SubjectAlternativeNameBuilder();
+			names.AddDnsName("beta.service.example");
+			request.CertificateExtensions.Add(names.Build());
+			using var made = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+			var file = Environment.GetEnvironmentVariable("WELRIZO_SERVER_CERT");
+			if (!string.IsNullOrEmpty(file))
+				File.WriteAllBytes(file, made.Export(X509ContentType.Cert));
+			return X509CertificateLoader.LoadPkcs12(made.Export(X509ContentType.Pfx), null);
+		}
+
+		// The proxy's CONNECT: answers it and relays the connection to the TLS endpoint; any other request is served here.
+		static async Task Tunnel(ConnectionContext c, ConnectionDelegate next, int tlsPort)
+		{
+			var read = await c.Transport.Input.ReadAsync();
+			var head = Encoding.ASCII.GetString(read.Buffer.Slice(0, Math.Min(read.Buffer.Length, 4096)).ToArray());
+			int end = head.IndexOf("\r\n\r\n");
+			if (!head.StartsWith("CONNECT ") || end < 0) {
+				c.Transport.Input.AdvanceTo(read.Buffer.Start);
+				await next(c);
+				return;
+			}
+			c.Transport.Input.AdvanceTo(read.Buffer.GetPosition(end + 4));
+			await c.Transport.Output.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n"));
+			using var tls = new System.Net.Sockets.TcpClient();
+			await tls.ConnectAsync(IPAddress.Loopback, tlsPort);
+			var stream = tls.GetStream();
+			await Task.WhenAny(c.Transport.Input.CopyToAsync(stream), stream.CopyToAsync(c.Transport.Output));
 		}
 
 		static IResult Ok(object o) => Results.Json(o, Json);

@@ -44,6 +44,7 @@ namespace WelriZo.Tests
 			Run("alert 0");
 			Run("type _passwordEditText password2");
 			Assert.Contains("Screen: SubscriptionsController", Run("tap _signInButton"));
+			Assert.StartsWith("https://", WelriZo.Core.ServiceContainer.Resolve<IWebService>().Domain);   // the password went over TLS
 
 			Simulator.Stop();
 			Assert.Contains("Screen: HomeController", Start());

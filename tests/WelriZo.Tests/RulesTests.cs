@@ -1,3 +1,4 @@
+using System;
 using System.Threading;
 using System.Threading.Tasks;
 using WelriZo.Core;
@@ -86,6 +87,25 @@ namespace WelriZo.Tests
 
 			search.SearchText = "";
 			Assert.Equal("SearchText is empty and no category selected.", search.Error);
+		}
+
+		[Fact]
+		public async Task SearchViewModel_LoadMoreWithEmptySections_AndAFailedPageIsAskedAgain()
+		{
+			ServiceContainer.Register<IWebService>(new FakeWebService { Sleep = 0 });   // a category's results: no brands, categories or users
+			var search = new SearchViewModel { Category = new Category { Id = 3 } };
+			await search.Search();
+			await search.LoadMore();
+			Assert.Equal(8, search.Results.Products.Length);
+
+			ServiceContainer.Register<IWebService>(Service);
+			search = new SearchViewModel { SearchText = "a" };
+			await search.Search();
+			Service.Domain = "http://127.0.0.1:1";
+			await Assert.ThrowsAnyAsync<Exception>(() => search.LoadMore());
+			Service.Domain = Domain;
+			await search.LoadMore();
+			Assert.Equal((await Service.Search(null, "a", page: 2)).Products[0].Id, search.Results.Products[10].Id);
 		}
 	}
 }

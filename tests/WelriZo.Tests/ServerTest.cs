@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
@@ -17,6 +18,7 @@ namespace WelriZo.Tests
 	{
 		static WebApplication _server;
 		protected static string Domain;
+		static readonly string CertFile = System.IO.Path.GetTempFileName();
 
 		protected readonly WelriZoWebService Service;
 		protected readonly MemorySettings Settings = new MemorySettings();
@@ -26,8 +28,9 @@ namespace WelriZo.Tests
 		{
 			if (_server != null)   // a server of its own for each test: the data each test sees is the seed's
 				_server.StopAsync().Wait();
+			Environment.SetEnvironmentVariable("WELRIZO_SERVER_CERT", CertFile);
 			_server = WelriZoServer.Program.Start(0);
-			Domain = _server.Urls.First().TrimEnd('/');
+			Domain = _server.Urls.First(u => u.StartsWith("http:")).TrimEnd('/');
 			Service = new WelriZoWebService { Domain = Domain };
 			ServiceContainer.Register<IWebService>(Service);
 			ServiceContainer.Register<ISettings>(Settings);

@@ -96,8 +96,11 @@ namespace WelriZo.Core.ViewModels
 		public async Task AddProduct ()
 		{
 			IsBusy = true;
-			await _service.AddProduct (Name, Brand.Id, Photo);
-			IsBusy = false;
+			try {
+				await _service.AddProduct (Name, Brand.Id, Photo);
+			} finally {
+				IsBusy = false;
+			}
 		}
 
 		public async Task LoadQualityText ()

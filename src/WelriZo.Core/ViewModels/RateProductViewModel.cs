@@ -41,8 +41,12 @@ namespace WelriZo.Core.ViewModels
 		public async Task Rate()
 		{
 			IsBusy = true;
-
-			await _service.RateProduct(Product.Id, Rating.Value, Review);
+			try {
+				await _service.RateProduct(Product.Id, Rating.Value, Review);
+			} catch {
+				IsBusy = false;
+				throw;
+			}
 
 			var review = new Review {
 				ProductId = Product.Id,

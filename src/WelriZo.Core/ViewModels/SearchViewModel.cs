@@ -94,10 +94,10 @@ namespace WelriZo.Core.ViewModels
 					                      category: Category == null ? (int?)null : Category.Id
 				                      ).ConfigureAwait (false);
 				
-				var brands = new List<Brand> (Results.Brands);
-				var categories = new List<Category> (Results.Categories);
-				var products = new List<Product> (Results.Products);
-				var users = new List<User> (Results.Users);
+				var brands = new List<Brand> (Results.Brands ?? new Brand[0]);
+				var categories = new List<Category> (Results.Categories ?? new Category[0]);
+				var products = new List<Product> (Results.Products ?? new Product[0]);
+				var users = new List<User> (Results.Users ?? new User[0]);
 
 				if (result.Brands != null)
 					brands.AddRange (result.Brands);
@@ -117,6 +117,8 @@ namespace WelriZo.Core.ViewModels
 
 				Results = finalResult;
 			} catch {
+				_page--;
+				throw;
 			}
 		}
 

@@ -26,8 +26,14 @@ namespace WelriZo.Core.ViewModels
         public async Task LoadBrand(int brandId)
         {
             IsBusy = true;
-            Brand = await _service.GetBrand(brandId);
-            IsBusy = false;
+            try
+            {
+                Brand = await _service.GetBrand(brandId);
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
 
         public async Task LoadBrands()

@@ -109,9 +109,15 @@ namespace WelriZo.Core.ViewModels
         public async Task LoadNews()
         {
             IsBusy = true;
-            var result = await _service.GetNews();
-            News = result;
-            IsBusy = false;
+            try
+            {
+                var result = await _service.GetNews();
+                News = result;
+            }
+            finally
+            {
+                IsBusy = false;
+            }
         }
     }
 }

@@ -35,7 +35,7 @@ namespace WelriZo.Core.Data
 
         public async Task<bool> IsUpdateAvailable (string appVersion, string appId)
         {
-            var client = new HttpClient(new ModernHttpClient.AFNetworkHandler());
+            using var client = new HttpClient(new ModernHttpClient.AFNetworkHandler());
             var json = await client.GetStringAsync("http://itunes.apple.com/lookup?id=" + appId);
             var info = await Deserialize<AppResults>(json);
             var latestVersion = new Version(info.Results.First().Version);

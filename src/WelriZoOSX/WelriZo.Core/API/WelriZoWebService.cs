@@ -24,7 +24,7 @@ namespace WelriZo.Core.API
 			_client = new HttpClient(new AFNetworkHandler());
 			_client.DefaultRequestHeaders.Accept.Add(_mediaType);
 
-            Domain = "http://beta.service.example";
+            Domain = "https://beta.service.example";
         }
 
         public string Domain { get; set; }

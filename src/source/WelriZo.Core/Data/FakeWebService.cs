@@ -145,7 +145,7 @@ namespace WelriZo.Core.Data
                     Quality = Quality.Best,
                     BrandId = 5,
                     BrandName = "Copper Creek Farms",
-                    CategoryId = 12,
+                    CategoryId = 13,
                     Name = "Copper Creek Farms fertile pastured eggs",
                     Rating = 5f
                 },
@@ -155,7 +155,7 @@ namespace WelriZo.Core.Data
                     Quality = Quality.Best,
                     BrandId = 5,
                     BrandName = "Copper Creek Farms",
-                    CategoryId = 13,
+                    CategoryId = 14,
                     Name = "Copper Creek Farms lard",
                     Rating = 5f
                 },
@@ -165,7 +165,7 @@ namespace WelriZo.Core.Data
                     Quality = Quality.Best,
                     BrandId = 6,
                     BrandName = "Stonyfield",
-                    CategoryId = 22,
+                    CategoryId = 23,
                     Name = "Chocolate Milk",
                     Rating = 5f
                 }
