@@ -233,6 +233,7 @@ namespace WelriZo.iOS
 		{
 			return Task.Factory.StartNew (() => 
 			{
+				using (photo)
 				using (var stream = photo.GetStream ())
 				{
 					var image = stream.ToImage ();
@@ -263,12 +264,12 @@ namespace WelriZo.iOS
 			{
 				_controller = controller;
 
-				_callAlertView.Title = "Would you like to call " + _productViewModel.Product.Brand.Name + "?";
-				if (!string.IsNullOrEmpty(_productViewModel.Product.Brand.Phone))
+				_callAlertView.Title = "Would you like to call " + (_productViewModel.Product.Brand == null ? null : _productViewModel.Product.Brand.Name) + "?";
+				if (_productViewModel.Product.Brand != null && !string.IsNullOrEmpty(_productViewModel.Product.Brand.Phone))
 					_callAlertView.Message = _productViewModel.Product.Brand.Phone;
 				_callAlertView.AddButton("No Thanks");
 				_callAlertView.AddButton("Call");
-				_callAlertView.CancelButtonIndex = 1;
+				_callAlertView.CancelButtonIndex = 0;
 				_callAlertView.Clicked += (sender, e) =>
 				{
 					if (e.ButtonIndex == 0) {
@@ -320,7 +321,8 @@ namespace WelriZo.iOS
 				case 0:
 				{
 					var cell = tableView.DequeueReusableCell(BrandCellName) as BrandCell;
-					cell.Update(_productViewModel.Product.Brand, true);
+					if (_productViewModel.Product.Brand != null)
+						cell.Update(_productViewModel.Product.Brand, true);
 					return cell;
 				}
 				case 1:
@@ -542,7 +544,7 @@ namespace WelriZo.iOS
 					}
 					else if (indexPath.Row == 3)
 					{
-						var uri = "https://www.google.com/#q=" + _productViewModel.Product.Brand.Name.Replace(" ", "+");
+						var uri = "https://www.google.com/#q=" + Uri.EscapeDataString(_productViewModel.Product.Brand.Name);
 
 						try
 						{

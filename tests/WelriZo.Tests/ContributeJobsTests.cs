@@ -77,6 +77,10 @@ namespace WelriZo.Tests
 			var suggest = Run("nav right");
 			Assert.Contains("Screen: SuggestProductController", suggest);
 			Assert.Contains("\"Brand\" | \"" + name + "\"", suggest);
+			var back = Run("nav back");   // the form starts again from the name, as its model does
+			Assert.Contains("_brandNameText: text field \"" + name + "\"", back);
+			Assert.DoesNotContain("555-0101", back);
+			Assert.DoesNotContain("_OnlineCheckmark", back);
 
 			var brand = (await Service.GetBrands()).Single(b => b.Name == name);
 			Assert.Equal(Availability.Online, brand.Availability);

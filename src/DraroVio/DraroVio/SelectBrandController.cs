@@ -171,12 +171,12 @@ namespace WelriZo.iOS
                     if (cell == null)
                     {
                         cell = new UITableViewCell(UITableViewCellStyle.Default, BrandCellName);
-                        cell.BackgroundView = new UIImageView {Image = Theme.RowMiddle};
                         cell.TextLabel.TextColor = Theme.DarkGray;
                         cell.TextLabel.BackgroundColor = UIColor.Clear;
                         cell.TextLabel.Font = Theme.BoldMediumFont;
                     }
 
+                    cell.BackgroundView = new UIImageView {Image = Theme.RowMiddle};
                     cell.AccessoryView = null;
                     cell.TextLabel.Text = brand.Name;
                     return cell;

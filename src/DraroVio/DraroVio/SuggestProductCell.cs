@@ -126,6 +126,7 @@ namespace WelriZo.iOS
             return Task.Factory.StartNew(() =>
             {
 
+                using (photo)
                 using (Stream photoImage = photo.GetStream ())
                 using (UIImage image = photoImage.ToImage ())
                 {

@@ -124,6 +124,7 @@ namespace WelriZo.iOS
 		Task<UIImage> ToImage (MediaFile photo)
 		{
 			return Task.Factory.StartNew (() => {
+				using (photo)
 				using (Stream stream = photo.GetStream ())
 				using (UIImage image = stream.ToImage ()) {
 					var ratio = 1f;

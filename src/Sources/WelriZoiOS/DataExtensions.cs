@@ -55,7 +55,7 @@ namespace WelriZo.iOS
 				email.SetMessageBody(string.Format(FormatBrand, brand.Name), false);
 
 			if (image != null)
-				email.AddAttachmentData(image.AsJPEG(8f), "image/jpeg", "brand.jpg");
+				email.AddAttachmentData(image.AsJPEG(0.8f), "image/jpeg", "brand.jpg");
 
 			controller.PresentViewController(email, true, null);
 		}
@@ -73,7 +73,7 @@ namespace WelriZo.iOS
 			email.SetMessageBody(string.Format(FormatProduct, product.Name, product.BrandName), false);
 
 			if (image != null)
-				email.AddAttachmentData(image.AsJPEG(8f), "image/jpeg", "product.jpg");
+				email.AddAttachmentData(image.AsJPEG(0.8f), "image/jpeg", "product.jpg");
 
 			controller.PresentViewController(email, true, null);
 		}

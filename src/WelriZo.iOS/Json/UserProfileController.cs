@@ -37,7 +37,7 @@ namespace WelriZo.iOS
 			_photo.ContentMode = UIViewContentMode.ScaleAspectFill;
 
 			if (_userViewModel.User.CoverPhoto != null)
-				_photo.Image = UIImage.LoadFromData (NSData.FromArray (_userViewModel.User.CoverPhoto));
+				_coverPhoto.Image = UIImage.LoadFromData (NSData.FromArray (_userViewModel.User.CoverPhoto));
 
 			_nameLabel.Font = Theme.BoldMediumFont;
 			_nameLabel.Text = _userViewModel.User.Name;

@@ -130,6 +130,7 @@ namespace WelriZo.iOS
 
 		private Task<UIImage> ToImage(MediaFile photo) {
 			return Task.Factory.StartNew (() => {
+				using (photo)
 				using (var stream = photo.GetStream ()) {
 					using (var original = stream.ToImage ()) {
                         var scaled = Crop(original, CoverPhotoSize);

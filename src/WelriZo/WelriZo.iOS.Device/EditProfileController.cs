@@ -140,6 +140,7 @@ namespace WelriZo.iOS
 				switch (indexPath.Section) {
 				case 0:
 					var emailCell = tableView.DequeueReusableCell (CellName) as TextFieldCell;
+					emailCell.Recycle ();
                     emailCell.TextLabel.Text = "Email";
                     emailCell.TextLabel.TextColor = Theme.MediumGray;
                     emailCell.TextLabel.Font = Theme.RegularMediumFont;
@@ -159,6 +160,7 @@ namespace WelriZo.iOS
 					return emailCell;
 				case 1:
 					var passwordCell = tableView.DequeueReusableCell (CellName) as TextFieldCell;
+					passwordCell.Recycle ();
 					_password = passwordCell.TextField;
 					passwordCell.TextPercentage = 0.6f;
                     passwordCell.TextLabel.Text = "Password";
@@ -179,6 +181,7 @@ namespace WelriZo.iOS
 					return passwordCell;
                 case 2:
                     var locationCell = tableView.DequeueReusableCell(CellName) as TextFieldCell;
+                    locationCell.Recycle();
                     switch (indexPath.Row)
                     {
                         case 0:

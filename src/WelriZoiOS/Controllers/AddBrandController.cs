@@ -149,6 +149,8 @@ namespace WelriZo.iOS
 			_brandViewModel.Clear();
 
 			_brandNameText.Text = _brandViewModel.BrandName = brandName;
+			_phoneText.Text = _websiteText.Text = String.Empty;
+			_storesCheckmark.Hidden = _OnlineCheckmark.Hidden = _phoneCheckmark.Hidden = true;
 		}
 
 		[Action("OnNext:")]

@@ -71,7 +71,8 @@ namespace WelriZo.iOS
 
         public override void WillEndSearch(UISearchDisplayController controller)
 		{
-			_spinner.Hidden = true;
+			if (_spinner != null)
+				_spinner.Hidden = true;
 			if (Helpers.IsiOS7)
 			{
                 UIView.Animate(0.25, delegate

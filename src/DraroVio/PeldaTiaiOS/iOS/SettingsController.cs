@@ -61,6 +61,7 @@ namespace WelriZo.iOS
 					await _userViewModel.UpdatePrivacy (!_switch.On);
 				} catch (Exception ex) {
 					Logger.Log ("Error Updating Privacy", ex);
+					_switch.On = !_switch.On;
 					new UIAlertView (string.Empty, "Oops, something went wrong!", null, "Ok").Show ();
 				}
 

@@ -35,6 +35,7 @@ namespace WelriZo.iOS
 
 		public void Update(Product product)
 		{
+			_ribbon.Image = null;
 			if (product.Quality.HasValue)
 			{
 				switch (product.Quality.Value)

@@ -324,6 +324,10 @@ namespace WelriZo.iOS
             TextPercentage = 0.67f;
             _editingDidBegin = null;
             _textChanged = null;
+            TextField.ShouldReturn = t => {
+                t.ResignFirstResponder();
+                return false;
+            };
         }
 
         protected override void Dispose(bool disposing)
@@ -383,6 +387,8 @@ namespace WelriZo.iOS
 
             _cityObserver = _city.ObserveTextChanged(_ => _userViewModel.City = _city.Text);
             _stateObserver = _state.ObserveTextChanged(_ => _userViewModel.State = _state.Text);
+            _city.EditingDidBegin += (sender, e) => { if (_editingDidBegin != null) _editingDidBegin(sender, e); };
+            _state.EditingDidBegin += (sender, e) => { if (_editingDidBegin != null) _editingDidBegin(sender, e); };
 
             _city.ShouldReturn = _ => {
                 _state.BecomeFirstResponder();

@@ -33,8 +33,12 @@ namespace WelriZo.iOS
 				url = _service.Domain + url;
 
 			lock (lookup) {
-				lookup[url] = callback;
-				return ImageLoader.DefaultRequestImage(new Uri(url), this);
+				Action<UIImage> waiting;
+				lookup[url] = lookup.TryGetValue(url, out waiting) ? waiting + callback : callback;
+				var image = ImageLoader.DefaultRequestImage(new Uri(url), this);
+				if (image != null)
+					lookup.Remove(url);
+				return image;
 			}
 		}
 

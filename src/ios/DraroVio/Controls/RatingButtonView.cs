@@ -18,8 +18,8 @@ namespace WelriZo.iOS
 
         public event EventHandler RatingChanged = new EventHandler((a,b) => {});
 
-        private UIImage _filledStar;
-        private UIImage _emptyStar;
+        private UIImage _filledStar = Theme.BigRedStar;
+        private UIImage _emptyStar = Theme.BigWhiteStar;
         private int _rating = 0;
 
         public RatingButtonView ()

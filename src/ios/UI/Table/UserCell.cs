@@ -41,6 +41,7 @@ namespace WelriZo.iOS
             _profileImage.Layer.CornerRadius = 40f;
             _profileImage.ContentMode = UIViewContentMode.ScaleAspectFill;
 
+            _badge1Label.Image = _badge2Label.Image = _badge3Label.Image = _badge4label.Image = null;
             if (_user.Badges != null)
             {
 

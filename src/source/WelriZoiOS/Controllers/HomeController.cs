@@ -354,7 +354,7 @@ namespace WelriZo.iOS
 
 				button.AddSubview (edge1);
 				
-				var edge2 = new UIView (new RectangleF (0, button.Frame.Height - 2, button.Frame.Height, 2));
+				var edge2 = new UIView (new RectangleF (0, button.Frame.Height - 2, button.Frame.Width, 2));
 				edge2.BackgroundColor = UIColor.FromRGBA (255, 255, 255, 16);
 
 				button.AddSubview (edge2);
@@ -453,11 +453,11 @@ namespace WelriZo.iOS
             base.ViewWillAppear (animated);
 
             var productVM = ServiceContainer.Resolve<ProductViewModel> ();
-            
-			await productVM.LoadCategories ();
 
 			// Setup the closure  which will keep us notified on current IsBusy status
 			_searchViewModel.IsBusyChanged += OnSearchBusyChanged;
+            
+			await productVM.LoadCategories ();
 		}
 
 		public override void ViewDidDisappear (bool animated)

@@ -49,7 +49,7 @@ namespace WelriZo.iOS
 				this._callAlertView.Message = this._brandViewModel.Brand.Phone;
 			this._callAlertView.AddButton ("No Thanks");
 			this._callAlertView.AddButton ("Call");
-			this._callAlertView.CancelButtonIndex = 1;
+			this._callAlertView.CancelButtonIndex = 0;
 			this._callAlertView.Clicked += (sender, e) => {
 
 				if (e.ButtonIndex == 0) {
@@ -273,6 +273,7 @@ namespace WelriZo.iOS
 		private Task<UIImage> ToImage (Xamarin.Media.MediaFile photo)
 		{
 			return Task.Factory.StartNew(() => {
+				using (photo)
 				using (var s = photo.GetStream())
 				return s.ToImage();
 			});
@@ -295,7 +296,7 @@ namespace WelriZo.iOS
 					this._callAlertView.Message = this._brandViewModel.Brand.Phone;
 				this._callAlertView.AddButton ("No Thanks");
 				this._callAlertView.AddButton ("Call");
-				this._callAlertView.CancelButtonIndex = 1;
+				this._callAlertView.CancelButtonIndex = 0;
 				this._callAlertView.Clicked += (sender, e) => {
 
 					if (e.ButtonIndex == 0) {
