@@ -17,9 +17,11 @@ namespace ModernHttpClient
 		// the real server's; its host name is checked as any other.
 		public AFNetworkHandler()
 		{
-			ServerCertificateCustomValidationCallback = (request, certificate, chain, errors) => errors == SslPolicyErrors.None
-				|| errors == SslPolicyErrors.RemoteCertificateChainErrors && File.Exists(Environment.GetEnvironmentVariable("WELRIZO_SERVER_CERT") ?? "")
-				&& certificate.RawData.SequenceEqual(File.ReadAllBytes(Environment.GetEnvironmentVariable("WELRIZO_SERVER_CERT")));
+			ServerCertificateCustomValidationCallback = (request, certificate, chain, errors) => {
+				var trusted = Environment.GetEnvironmentVariable("WELRIZO_SERVER_CERT");
+				return errors == SslPolicyErrors.None || errors == SslPolicyErrors.RemoteCertificateChainErrors
+					&& File.Exists(trusted ?? "") && certificate.RawData.SequenceEqual(File.ReadAllBytes(trusted));
+			};
 		}
 
 		/// <summary>Requests sent and not yet answered (the simulator lets them settle).</summary>

@@ -13,8 +13,8 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json;
-using Microsoft.AspNetCore.Connections;
 using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Connections;
 
 namespace WelriZoServer
 {
@@ -46,11 +46,13 @@ namespace WelriZoServer
 
 			var builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = AppContext.BaseDirectory });
 			builder.Logging.ClearProviders();
-			var cert = Certificate();
+			var file = Environment.GetEnvironmentVariable("WELRIZO_SERVER_CERT");
+			if (!string.IsNullOrEmpty(file))
+				File.WriteAllBytes(file, Cert.Export(X509ContentType.Cert));
 			int tlsPort = 0;
 			builder.WebHost.ConfigureKestrel(k => {
 				k.Listen(IPAddress.Loopback, port, l => l.Use(next => c => Tunnel(c, next, tlsPort)));
-				k.Listen(IPAddress.Loopback, 0, l => l.UseHttps(cert));
+				k.Listen(IPAddress.Loopback, 0, l => l.UseHttps(Cert));
 			});
 			builder.Services.AddSingleton(store);
 			var app = builder.Build();
@@ -76,7 +78,9 @@ namespace WelriZoServer
 			return app;
 		}
 
-		// A self-signed certificate for the backend's host, written (without its key) where WELRIZO_SERVER_CERT names.
+		// A self-signed certificate for the backend's host, made once a process; each start writes it (without its key)
+		// where WELRIZO_SERVER_CERT names.
+		static readonly X509Certificate2 Cert = Certificate();
 		static X509Certificate2 Certificate()
 		{
 			using var key = RSA.Create(2048);
@@ -85,9 +89,6 @@ namespace WelriZoServer
 			names.AddDnsName("beta.service.example");
 			request.CertificateExtensions.Add(names.Build());
 			using var made = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
-			var file = Environment.GetEnvironmentVariable("WELRIZO_SERVER_CERT");
-			if (!string.IsNullOrEmpty(file))
-				File.WriteAllBytes(file, made.Export(X509ContentType.Cert));
 			return X509CertificateLoader.LoadPkcs12(made.Export(X509ContentType.Pfx), null);
 		}
 
