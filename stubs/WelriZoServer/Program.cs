@@ -1,6 +1,6 @@
 // Stand-in for the Find WelriZo app's backend server (https://beta.service.example/api/...) and for the
 // iTunes lookup (http://itunes.apple.com/lookup), which can't be had here. It serves exactly the calls of
-// src/WelriZoOSX/WelriZo.Core/API/WelriZoWebService.cs and src/WelriZoEverythingElse/WelriZo.Core/Data/iTunesServer.cs
+// src/WelriZo.Core/API/WelriZoWebService.cs and src/WelriZo.Core/Data/iTunesServer.cs
 // from in-memory data seeded from seed.json, plus the photos it stores. It listens on 127.0.0.1 only; the app
 // reaches it through http_proxy and https_proxy=http://127.0.0.1:PORT (Kestrel serves absolute-form targets by
 // their path; a CONNECT is tunnelled to its TLS endpoint, whose self-signed certificate for beta.service.example
