@@ -157,8 +157,7 @@ namespace WelriZo.Core.API
             string json = await GetAsync("users/" + userId);
             UserResponse response = await Deserialize<UserResponse>(json);
             Throw(response);
-            User user = response.User;
-            return user;
+            return response.User;
         }
 
         public async Task<User> CreateUser(User user) 
@@ -183,8 +182,7 @@ namespace WelriZo.Core.API
             string json = await PostAsync("users", new { user = args });
             UserResponse response = await Deserialize<UserResponse>(json);
             Throw(response);
-            user = response.User;
-            return user;
+            return response.User;
         }
 
         public async Task<User> UpdateUser(User user) 
@@ -210,8 +208,7 @@ namespace WelriZo.Core.API
             string json = await PutAsync("users/" + user.Id, new { user = args });
             UserResponse response = await Deserialize<UserResponse>(json);
             Throw(response);
-            user = response.User;
-            return user;
+            return response.User;
         }
 
         public async Task UpdateBio(int userId, string bio)
