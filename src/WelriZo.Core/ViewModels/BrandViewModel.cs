@@ -51,8 +51,7 @@ namespace WelriZo.Core.ViewModels
             IsBusy = true;
             try
             {
-                var result = await _service.AddBrand(new Brand { Name = BrandName, Phone = Phone, Website = Website, StoreWebsite = StoreWebsite, Availability = Availability, Photo = Photo });
-                return result;
+                return await _service.AddBrand(new Brand { Name = BrandName, Phone = Phone, Website = Website, StoreWebsite = StoreWebsite, Availability = Availability, Photo = Photo });
             }
             catch (Exception x)
             {

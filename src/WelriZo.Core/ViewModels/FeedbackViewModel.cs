@@ -111,8 +111,7 @@ namespace WelriZo.Core.ViewModels
             IsBusy = true;
             try
             {
-                var result = await _service.GetNews();
-                News = result;
+                News = await _service.GetNews();
             }
             finally
             {
