@@ -134,8 +134,7 @@ namespace WelriZo.Core.ViewModels
 
 		public async Task CreateUser()
 		{
-			var user = await _service.CreateUser(new User { Email = Email, Name = Name, Password = Password, Confirm = Confirm, City = City, State = State, ProfilePhoto = ProfilePhoto, CoverPhoto = CoverPhoto });
-			User = user;
+			User = await _service.CreateUser(new User { Email = Email, Name = Name, Password = Password, Confirm = Confirm, City = City, State = State, ProfilePhoto = ProfilePhoto, CoverPhoto = CoverPhoto });
 		}
 
 		public async Task UpdateUser()
@@ -152,8 +151,7 @@ namespace WelriZo.Core.ViewModels
 				user.Password = Password;
 				user.Confirm = Confirm;
 			}
-			var newUser = await _service.UpdateUser(User);
-			User = newUser;
+			User = await _service.UpdateUser(User);
 		}
 
 		public async Task GetActivity()
@@ -163,8 +161,7 @@ namespace WelriZo.Core.ViewModels
 
 		public async Task UpdatePrivacy(bool @private)
 		{
-			var user = User;
-			user.Private = @private;
+			User.Private = @private;
 			await _service.UpdatePrivacy(User.Id, @private);
 			await GetActivity();
 		}
