@@ -269,7 +269,7 @@ namespace WelriZo.iOS
                 Theme.BoldSmallFont;
 
 			// Generate categories on screen
-			int totalPages = (int)Math.Ceiling ((double)(_productViewModel.Categories.Length / 9d));
+			int totalPages = (int)Math.Ceiling (_productViewModel.Categories.Length / 9d);
 			var screenSize = UIScreen.MainScreen.ApplicationFrame.Size;
 			var frame = _scrollView.Frame;
 			var size = frame.Size;
