@@ -168,8 +168,8 @@ namespace WelriZo.iOS
 	        // Configure data filters
 			_filterSegment1.ValueChanged += (sender, e) =>
 				{
-					var sender2 = (UISegmentedControl)sender;
-					var selected = sender2.SelectedSegment;
+					var segment = (UISegmentedControl)sender;
+					var selected = segment.SelectedSegment;
 					_filterSegment2.SelectedSegment = -1;
 
 					if (selected == 0)
@@ -184,8 +184,8 @@ namespace WelriZo.iOS
 	        
 			_filterSegment2.ValueChanged += (sender, e) =>
 				{
-					var sender2 = (UISegmentedControl)sender;
-					var selected = sender2.SelectedSegment;
+					var segment = (UISegmentedControl)sender;
+					var selected = segment.SelectedSegment;
 					_filterSegment1.SelectedSegment = -1;
 
 					if (selected == 0)
@@ -198,8 +198,8 @@ namespace WelriZo.iOS
 	        
 			_qualitySegment.ValueChanged += (sender, e) =>
 				{
-					var sender2 = (UISegmentedControl)sender;
-					var selected = sender2.SelectedSegment;
+					var segment = (UISegmentedControl)sender;
+					var selected = segment.SelectedSegment;
 
 					if (selected == 0)
 						_searchViewModel.Quality = Quality.Both;
@@ -213,8 +213,8 @@ namespace WelriZo.iOS
 	        
 			_sortSegment.ValueChanged += (sender, e) =>
 				{
-					var sender2 = (UISegmentedControl)sender;
-					var selected = sender2.SelectedSegment;
+					var segment = (UISegmentedControl)sender;
+					var selected = segment.SelectedSegment;
 
 					if (selected == 0)
 						_searchViewModel.Sort = Sort.Alphabetical;
@@ -228,8 +228,8 @@ namespace WelriZo.iOS
 	        
 			_availabilitySegment1.ValueChanged += (sender, e) =>
 				{
-					var sender2 = (UISegmentedControl)sender;
-					var selected = sender2.SelectedSegment;
+					var segment = (UISegmentedControl)sender;
+					var selected = segment.SelectedSegment;
 					_availabilitySegment2.SelectedSegment = -1;
 
 					if (selected == 0)
@@ -242,8 +242,8 @@ namespace WelriZo.iOS
 	        
 			_availabilitySegment2.ValueChanged += (sender, e) =>
 				{
-					var sender2 = (UISegmentedControl)sender;
-					var selected = sender2.SelectedSegment;
+					var segment = (UISegmentedControl)sender;
+					var selected = segment.SelectedSegment;
 					_availabilitySegment1.SelectedSegment = -1;
 
 					if (selected == 0)
