@@ -333,9 +333,9 @@ namespace WelriZo.iOS
 				categoryImageView.Image = image;
 				button.AddSubview (categoryImageView);
 				
-				var size3 = button.StringSize (category.Name, Theme.BoldSmallFont, new SizeF (rect.Width - 10, rect.Height - 10), UILineBreakMode.WordWrap);
+				var labelSize = button.StringSize (category.Name, Theme.BoldSmallFont, new SizeF (rect.Width - 10, rect.Height - 10), UILineBreakMode.WordWrap);
 				
-				var catLabel = new UILabel (new RectangleF (5, rect.Height - size3.Height - 5, size3.Width, size3.Height));
+				var catLabel = new UILabel (new RectangleF (5, rect.Height - labelSize.Height - 5, labelSize.Width, labelSize.Height));
 				catLabel.Text = category.Name;
 				catLabel.TextAlignment = UITextAlignment.Left;
 				catLabel.BackgroundColor = UIColor.Clear;
