@@ -236,8 +236,7 @@ namespace WelriZo.iOS
 				using (photo)
 				using (var stream = photo.GetStream ())
 				{
-					var image = stream.ToImage ();
-					return image;
+					return stream.ToImage ();
 				}
 			});
 		}
