@@ -83,7 +83,7 @@ namespace WelriZo.iOS
 							PickPhoto();
 						} else {
 							
-							var dire = new UIActionSheet(
+							var photoSheet = new UIActionSheet(
 								"Choose Photo From:",
 								null,
 								"Cancel",
@@ -92,8 +92,8 @@ namespace WelriZo.iOS
 									"Camera",
 									"Photos"
 								});
-							dire.Dismissed += OnDismissed;
-							dire.ShowInView(View);
+							photoSheet.Dismissed += OnDismissed;
+							photoSheet.ShowInView(View);
 
 						}
 
