@@ -224,12 +224,12 @@ namespace WelriZo.iOS
 				var image = await ToImage(photo);
 				if (MonoTouch.MessageUI.MFMailComposeViewController.CanSendMail)
 				{
-					ComposeEmailController r = new ComposeEmailController();
+					ComposeEmailController controller = new ComposeEmailController();
 					var adress = new string[] { "photos@photo-submissions.example" };     
-					r.SetToRecipients (adress);      
-					r.SetSubject (_brandViewModel.Brand.Name);
-					r.AddAttachmentData(image.AsJPEG(), "image/jpeg", "product.jpg");
-					this.PresentViewController (r, true, null);
+					controller.SetToRecipients (adress);      
+					controller.SetSubject (_brandViewModel.Brand.Name);
+					controller.AddAttachmentData(image.AsJPEG(), "image/jpeg", "product.jpg");
+					this.PresentViewController (controller, true, null);
 				}
 				else
 				{
@@ -251,12 +251,12 @@ namespace WelriZo.iOS
 				var image = await ToImage(photo);
 				if (MonoTouch.MessageUI.MFMailComposeViewController.CanSendMail)
 				{
-					ComposeEmailController r = new ComposeEmailController();
+					ComposeEmailController controller = new ComposeEmailController();
 					var adress = new string[] { "photos@photo-submissions.example" };     
-					r.SetToRecipients (adress);      
-					r.SetSubject (_brandViewModel.Brand.Name);
-					r.AddAttachmentData(image.AsJPEG(), "image/jpeg", "product.jpg");
-					this.PresentViewController (r, true, null);
+					controller.SetToRecipients (adress);      
+					controller.SetSubject (_brandViewModel.Brand.Name);
+					controller.AddAttachmentData(image.AsJPEG(), "image/jpeg", "product.jpg");
+					this.PresentViewController (controller, true, null);
 				}
 				else
 				{
