@@ -308,7 +308,7 @@ namespace WelriZo.iOS
 			catch (Exception ex)
 			{
 				Logger.Log("Error Loading More", ex);
-				new UIAlertView(string.Empty, "Oops, something went wrong!", (UIAlertViewDelegate)null, "Ok", new string[0]).Show();
+				new UIAlertView(string.Empty, "Oops, something went wrong!", null, "Ok", new string[0]).Show();
 			}
 		}
 	}
