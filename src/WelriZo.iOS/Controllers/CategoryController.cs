@@ -64,16 +64,16 @@ namespace WelriZo.iOS
 
 			View.BackgroundColor = Theme.BackgroundGray;
 
-			var _subscribeAlertView = new UIAlertView {
+			var subscribeAlertView = new UIAlertView {
 				Title = "Subscription Required",
 				Message = "Please login to your account or buy a subscription to view products, brands, ratings, read user reviews, and availability details. Your subscription will support the ongoing product research by the Greenfield Nutrition Trust!"
 			};
-			_subscribeAlertView.AddButton ("No Thanks");
-			_subscribeAlertView.AddButton ("Continue");
-			_subscribeAlertView.CancelButtonIndex = 0;
-			_subscribeAlertView.Clicked += (sender, e) => {
+			subscribeAlertView.AddButton ("No Thanks");
+			subscribeAlertView.AddButton ("Continue");
+			subscribeAlertView.CancelButtonIndex = 0;
+			subscribeAlertView.Clicked += (sender, e) => {
 				if (e.ButtonIndex == 0) {
-					_subscribeAlertView.DismissWithClickedButtonIndex (1, true);
+					subscribeAlertView.DismissWithClickedButtonIndex (1, true);
 				} else {
 					if (_loginViewModel.User != null && !_loginViewModel.User.HasSubscription) {
 						var mainNavController = ServiceContainer.Resolve<MainNavController> ();
@@ -90,7 +90,7 @@ namespace WelriZo.iOS
 			_spinner.Color = Theme.Red;
 
 			_searchResults.Alpha = 0;
-			_searchResults.Source = new SearchTableSource (this, true, _subscribeAlertView, _searchViewModel);
+			_searchResults.Source = new SearchTableSource (this, true, subscribeAlertView, _searchViewModel);
 			SearchDisplayController.Delegate = _searchDelegate = new SearchDelegate (_searchResults, true, _searchViewModel, null, _spinner);
 
 			_segmentControlView.BackgroundColor = Theme.DarkGray;
