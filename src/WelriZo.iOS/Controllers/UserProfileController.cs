@@ -146,9 +146,8 @@ namespace WelriZo.iOS
 
 			if (string.IsNullOrEmpty (_userViewModel.User.Bio)) {
 
-				var placeholder = BioPlaceholder;
-				_descriptionLabel.Text = placeholder;
-				_editDescriptionTextView.Text = placeholder;
+				_descriptionLabel.Text = BioPlaceholder;
+				_editDescriptionTextView.Text = BioPlaceholder;
 
 			} else {
 
@@ -170,8 +169,7 @@ namespace WelriZo.iOS
 
 			} else {
 
-				var image = Theme.DefaultUserProfile;
-				_photo.Image = image;
+				_photo.Image = Theme.DefaultUserProfile;
 			}
 
 			if (!string.IsNullOrEmpty (_userViewModel.User.CoverPhotoUrl)) {
