@@ -97,8 +97,7 @@ namespace WelriZo.iOS
 
 						throw new Exception("Should not get here!");
 					case 1:
-						var addPhotoCell = tableView.DequeueReusableCell(AddPhotoCellName) as SuggestProductCell;
-						return addPhotoCell;
+						return tableView.DequeueReusableCell(AddPhotoCellName) as SuggestProductCell;
 					default:
 						throw new Exception("Should not get here!");
 				}
