@@ -158,10 +158,10 @@ namespace WelriZo.iOS
 						return cell;
 					}
 				default:
-					var cell1 = (tableView.DequeueReusableCell (QualityCellName) as QualityCell);
+					var qualityCell = (tableView.DequeueReusableCell (QualityCellName) as QualityCell);
 					var row = ((indexPath.Section - 4) * 3) + indexPath.Row;
-					cell1.Update (_productViewModel.Qualities [row]);
-					return cell1;
+					qualityCell.Update (_productViewModel.Qualities [row]);
+					return qualityCell;
 				}
 			}
 			
