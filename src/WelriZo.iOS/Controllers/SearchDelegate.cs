@@ -106,7 +106,7 @@ namespace WelriZo.iOS
 	        }
 	    }
 
-		private void ActionDelegate()
+		private void ShowSearchResults()
 		{
 			_searchResults.Alpha = 1f;
 		}
@@ -154,7 +154,7 @@ namespace WelriZo.iOS
 			    if (!_resultsVisible)
 				{
                     _resultsVisible = true;
-					UIView.Animate(0.1, ActionDelegate, null);
+					UIView.Animate(0.1, ShowSearchResults, null);
 				}
 			}
 
