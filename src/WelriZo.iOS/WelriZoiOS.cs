@@ -331,32 +331,31 @@ namespace WelriZo.iOS
 		public void Share(string name, string url, string photoUrl, string description)
 		{
 			// http://developers.facebook.com/docs/guides/dialogs/
-			var o = new NSMutableDictionary();
-			var p = new FBShareDialogParams();
+			var feedParameters = new NSMutableDictionary();
+			var shareParameters = new FBShareDialogParams();
 			if (!string.IsNullOrEmpty(description))
 			{
-				o.Add(new NSString("description"), new NSString(description));
-				p.LinkDescription = description;
+				feedParameters.Add(new NSString("description"), new NSString(description));
+				shareParameters.LinkDescription = description;
 			}
 			if (!string.IsNullOrEmpty(url))
 			{
 				if (!url.StartsWith("http://") && !url.StartsWith("https://"))
 					url = "http://" + url;
-				o.Add(new NSString("link"), new NSString(url));
-				p.Link = NSUrl.FromString(url);
+				feedParameters.Add(new NSString("link"), new NSString(url));
+				shareParameters.Link = NSUrl.FromString(url);
 			}
 			if (string.IsNullOrEmpty(url) && !string.IsNullOrEmpty(photoUrl))
 			{
 				if (!photoUrl.StartsWith("http://") && !photoUrl.StartsWith("https://"))
 					photoUrl = _service.Domain + photoUrl;
-				o.Add(new NSString("picture"), new NSString(photoUrl));
-				p.Picture = NSUrl.FromString(photoUrl);
+				feedParameters.Add(new NSString("picture"), new NSString(photoUrl));
+				shareParameters.Picture = NSUrl.FromString(photoUrl);
 			}
 
-			var can = FBDialogs.CanPresentShareDialog(p);
-			if (can)
+			if (FBDialogs.CanPresentShareDialog(shareParameters))
 			{
-				FBDialogs.PresentShareDialog(p, null, (call, results, error) => 
+				FBDialogs.PresentShareDialog(shareParameters, null, (call, results, error) => 
 				{
 					if(error != null) 
 					{
@@ -366,7 +365,7 @@ namespace WelriZo.iOS
 			}
 			else
 			{
-				FBWebDialogs.PresentFeedDialogModally(FBSession.ActiveSession, o, (result, fbUrl, error) => 
+				FBWebDialogs.PresentFeedDialogModally(FBSession.ActiveSession, feedParameters, (result, fbUrl, error) => 
 				{
 					if(error != null) 
 					{ 
