@@ -101,9 +101,7 @@ namespace WelriZo.iOS
 		{
 			try {
 				var photo = await _picker.TakePhotoAsync (new StoreCameraMediaOptions ());
-				var photoView = _photo;
-
-				photoView.Image = await ToImage (photo);
+				_photo.Image = await ToImage (photo);
 			} catch (Exception ex) {
 				Console.WriteLine ("Error in TakePhoto: " + ex);
 			}
@@ -113,9 +111,7 @@ namespace WelriZo.iOS
 		{
 			try {
 				var photo = await _picker.PickPhotoAsync ();
-				var photoView = _photo;
-
-				photoView.Image = await ToImage (photo);
+				_photo.Image = await ToImage (photo);
 			} catch (Exception ex) {
 				Console.WriteLine ("Error in PickPhoto: " + ex);
 			}
