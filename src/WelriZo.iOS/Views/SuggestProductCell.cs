@@ -109,7 +109,7 @@ namespace WelriZo.iOS
         private UIImage Crop(UIImage image, SizeF destinationSize)
         {
             SizeF sourceSize = image.Size;
-            var scale = (float) Math.Max(destinationSize.Width / sourceSize.Width, destinationSize.Height / sourceSize.Height);
+            var scale = Math.Max(destinationSize.Width / sourceSize.Width, destinationSize.Height / sourceSize.Height);
             var scaledWidth = scale * sourceSize.Width;
             var scaledHeight = scale * sourceSize.Height;
 
