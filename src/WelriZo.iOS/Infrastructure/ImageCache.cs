@@ -84,7 +84,7 @@ namespace WelriZo.iOS
 			if (_categoryCovers.TryGetValue(categoryId, out image))
 				return image;
 
-			return _categoryCovers[categoryId] = image = UIImage.FromFile(Path.Combine("CategoryCovers", categoryId.ToString("00") + ".jpg"));
+			return _categoryCovers[categoryId] = UIImage.FromFile(Path.Combine("CategoryCovers", categoryId.ToString("00") + ".jpg"));
 		}
 
 		private UIImage LoadCategoryImage(int categoryId)
@@ -93,7 +93,7 @@ namespace WelriZo.iOS
 			if (_category.TryGetValue(categoryId, out image))
 				return image;
 
-			return _category[categoryId] = image = UIImage.FromFile(Path.Combine("Categories", categoryId.ToString("00") + ".png"));
+			return _category[categoryId] = UIImage.FromFile(Path.Combine("Categories", categoryId.ToString("00") + ".png"));
 		}
 
 		void IImageUpdated.UpdatedImage(Uri uri)
