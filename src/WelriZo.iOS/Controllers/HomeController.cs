@@ -144,9 +144,9 @@ namespace WelriZo.iOS
 	                subscribeAlertView.DismissWithClickedButtonIndex(1, true);
                 else if (_loginViewModel.User != null && !_loginViewModel.User.HasSubscription)
                 {
-                    var _tabControler = ServiceContainer.Resolve<MainNavController>();
+                    var mainNavController = ServiceContainer.Resolve<MainNavController>();
                     var subscriptionsViewController = Storyboard.InstantiateViewController<SubscriptionsController>();
-                    _tabControler.SetViewControllers(new[] { subscriptionsViewController }, true);
+                    mainNavController.SetViewControllers(new[] { subscriptionsViewController }, true);
                 }
                 else
 	                PerformSegue("LoginScreen", this);
@@ -347,7 +347,7 @@ namespace WelriZo.iOS
 				catLabel.ShadowColor = UIColor.FromRGBA (0, 0, 0, 16);
 				catLabel.ShadowOffset = new SizeF(1, 1);
 
-				button.AddSubview (catLabel);;
+				button.AddSubview (catLabel);
 				
 				var edge1 = new UIView (new RectangleF (button.Frame.Width - 2, 0, 2, button.Frame.Height));
 				edge1.BackgroundColor = UIColor.FromRGBA (255, 255, 255, 16);
@@ -432,7 +432,7 @@ namespace WelriZo.iOS
 					if (await _iTunes.IsUpdateAvailable(version, AppId))
 					{
 						var alert = new UIAlertView("Please Update", "We've improved the App! Please download the update to continue using Find WelriZo.", null, "Ok");
-						alert.Dismissed += (sender, e) => UIApplication.SharedApplication.OpenUrl(NSUrl.FromString ("itms-apps://itunes.apple.com/app/idYOUR_APP_STORE_ID"));
+						alert.Dismissed += (sender, e) => UIApplication.SharedApplication.OpenUrl(NSUrl.FromString ("itms-apps://itunes.apple.com/app/id" + AppId));
 						alert.Show ();
 					}
 				}

@@ -263,9 +263,9 @@ namespace WelriZo.iOS
 
 		public static void Apply ()
 		{
-			var naivAppearance = UINavigationBar.Appearance;
-			naivAppearance.SetBackgroundImage (Theme.NavigationBar, UIBarMetrics.Default);
-			naivAppearance.SetTitleTextAttributes(new UITextAttributes {
+			var navAppearance = UINavigationBar.Appearance;
+			navAppearance.SetBackgroundImage (Theme.NavigationBar, UIBarMetrics.Default);
+			navAppearance.SetTitleTextAttributes(new UITextAttributes {
 				TextColor = UIColor.White,
 				TextShadowColor = UIColor.Clear,
 			});
