@@ -284,10 +284,7 @@ namespace WelriZo.iOS
             TextLabel.TextColor = Theme.DarkGray;
             TextLabel.Font = Theme.BoldMediumFont;
 
-            TextField.ShouldReturn = t => {
-                t.ResignFirstResponder();
-                return false;
-            };
+            TextField.ShouldReturn = ResignOnReturn;
 
             TextField.EditingDidBegin += (sender, e) => {
               var parent = Superview as UITableView;
@@ -324,10 +321,13 @@ namespace WelriZo.iOS
             TextPercentage = 0.67f;
             _editingDidBegin = null;
             _textChanged = null;
-            TextField.ShouldReturn = t => {
-                t.ResignFirstResponder();
-                return false;
-            };
+            TextField.ShouldReturn = ResignOnReturn;
+        }
+
+        static bool ResignOnReturn(UITextField textField)
+        {
+            textField.ResignFirstResponder();
+            return false;
         }
 
         protected override void Dispose(bool disposing)
